@@ -1,0 +1,21 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Content;
+namespace ZalriRel
+{
+    /// <summary>
+    /// Defines an object that will be able to display values on the screen
+    /// </summary>
+    public interface IDrawable2D
+    {
+        /// <summary>
+        /// True if the object is to be shown on screen
+        /// </summary>
+        bool Visible { get; set; }
+        /// <summary>
+        /// Draws the 2D aspect of the object
+        /// </summary>
+        /// <param name="cam">The camera to be used to render the object</param>
+        void Draw(Camera2D cam);
+    }
+}
