@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
 using ZalriRel;
-using FarseerPhysics;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -52,7 +51,7 @@ namespace PinkyVsBlocks
         public bool IsTutorial = false;
         RenderTarget2D _rendertargetscore;
         RenderTarget2D _rendertargetgame;
-        ResolveTexture2D _resolvedbg;
+        Texture2D _resolvedbg;
 
         Microsoft.Xna.Framework.PlayerIndex _playerpinky;
         Microsoft.Xna.Framework.PlayerIndex _playerblocks;
@@ -606,9 +605,9 @@ namespace PinkyVsBlocks
             PresentationParameters present = Engine.GraphicsDevice.PresentationParameters;
             SurfaceFormat surfaceformat = present.BackBufferFormat;
 
-            _rendertargetscore = new RenderTarget2D(Engine.GraphicsDevice, _camscore.Width, _camscore.Height, 1, surfaceformat);
-            _rendertargetgame = new RenderTarget2D(Engine.GraphicsDevice, _camgame.Width, _camgame.Height, 1, surfaceformat);
-            _resolvedbg = new ResolveTexture2D(Engine.GraphicsDevice, Engine.Cameras2D["fullscreen"].Width, Engine.Cameras2D["fullscreen"].Height, 1, surfaceformat);
+            _rendertargetscore = new RenderTarget2D(Engine.GraphicsDevice, _camscore.Width, _camscore.Height, false, surfaceformat, DepthFormat.None);
+            _rendertargetgame = new RenderTarget2D(Engine.GraphicsDevice, _camgame.Width, _camgame.Height, false, surfaceformat, DepthFormat.None);
+            _resolvedbg = new Texture2D(Engine.GraphicsDevice, Engine.Cameras2D["fullscreen"].Width, Engine.Cameras2D["fullscreen"].Height, false, surfaceformat);
             _camgame.PostEffects.LoadContent();
             _fade = (FadeEffect)_camgame.PostEffects.Effects["Fade"];
 
@@ -642,7 +641,7 @@ namespace PinkyVsBlocks
             {
                 offset = 0;
             }
-            Engine.GraphicsDevice.SetRenderTarget(0, _rendertargetscore);
+            Engine.GraphicsDevice.SetRenderTarget(_rendertargetscore);
             Camera2D camscore = new Camera2D(Engine, "render", new Rectangle(0, 0, _camscore.Destination.Width, _camscore.Destination.Height), _camscore.Source);
 
             camscore.DrawTexture(_fondogame, _camscore.Destination, camscore.Destination);
@@ -694,8 +693,8 @@ namespace PinkyVsBlocks
 
             camscore.Render();
 
-            Engine.GraphicsDevice.SetRenderTarget(0, null);
-            _scorebg = _rendertargetscore.GetTexture();
+            Engine.GraphicsDevice.SetRenderTarget(null);
+            _scorebg = _rendertargetscore;
         }
 
         protected void DrawStatus()

@@ -148,7 +148,7 @@ namespace PinkyVsBlocks
                 // Back on any pad leaves the lobby for the main menu at once.
                 if (pads[i].Back)
                 {
-                    Engine.LoadNewContent(Engine.LoadingScreenMode.Yes, PinkyGame.MainMenuLoader, EngineClearMode.Force);
+                    Engine.LoadNewContent(Engine.LoadingScreenMode.Show, PinkyGame.MainMenuLoader, EngineClearMode.Force);
                 }
 
                 // Compared with the last frame so that holding a button acts only once.
@@ -302,7 +302,7 @@ namespace PinkyVsBlocks
                             PinkyGame.ControlBlocksB = (PlayerIndex)_slotsowners[3];
                             PinkyGame.ISDUALSCREEN = true;
                         }
-                        PinkyGame.LoadNewContent(Engine.LoadingScreenMode.No, _loader, EngineClearMode.Force);
+                        PinkyGame.LoadNewContent(Engine.LoadingScreenMode.Hide, _loader, EngineClearMode.Force);
                     }
                 }
             }

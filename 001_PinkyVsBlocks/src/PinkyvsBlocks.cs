@@ -128,7 +128,7 @@ namespace PinkyVsBlocks
             _existsavegamechecked = false;
             _existsavegame = false;
 
-            Locales.Default = Languages.eng;
+            Locales.Default = Languages.English;
             _languajeselected = false;
             // The game always starts at the language screen; English is set as a default so
             // strings resolve before a choice is made.
@@ -215,21 +215,21 @@ namespace PinkyVsBlocks
             SetMenuItemAction("langselect", "english", delegate
             {
                 _languajeselected = true;
-                Locales.Default = Languages.eng;
+                Locales.Default = Languages.English;
                 LoadNewContent(Engine.LoadingScreenMode.WithMenuReturn,
                     MainMenuLoader, EngineClearMode.FullClear);
             });
             SetMenuItemAction("langselect", "spanish", delegate
             {
                 _languajeselected = true;
-                Locales.Default = Languages.esp;
+                Locales.Default = Languages.Spanish;
                 LoadNewContent(Engine.LoadingScreenMode.WithMenuReturn,
                     MainMenuLoader, EngineClearMode.FullClear);
             });
             SetMenuItemAction("langselect", "italiano", delegate
             {
                 _languajeselected = true;
-                Locales.Default = Languages.ita;
+                Locales.Default = Languages.Italian;
                 LoadNewContent(Engine.LoadingScreenMode.WithMenuReturn,
                     MainMenuLoader, EngineClearMode.FullClear);
             });

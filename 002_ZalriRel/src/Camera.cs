@@ -21,7 +21,11 @@ namespace ZalriRel
         /// Only the foreground, either split screen effects or heads up display
         /// </summary>
         Foreground,
-        
+
+        /// <summary>
+        /// Plain screen images go on the background.
+        /// </summary>
+        Default = Background
     }
 
     /// <summary>
@@ -77,7 +81,11 @@ namespace ZalriRel
         /// <summary>
         /// Reaches the focus in a fixed time, so the speed depends on distance.
         /// </summary>
-        ProgressiveConstantTime
+        ProgressiveConstantTime,
+        /// <summary>
+        /// Glides to the focus in the given milliseconds.
+        /// </summary>
+        Lerp
     }
 
     /// <summary>

@@ -97,7 +97,7 @@ namespace ZalriRel
         /// <summary>
         /// Backbuffer copy
         /// </summary>
-		private ResolveTexture2D _resolvedbackgroud;
+		private Texture2D _resolvedbackgroud;
 
         /// <summary>
         /// Scale to stretch source rect to fit dest
@@ -559,6 +559,10 @@ namespace ZalriRel
 
 					break;
 
+				case CameraFocusMode.Lerp:
+					param /= 1000;
+					goto case CameraFocusMode.ProgressiveConstantTime;
+
 				case CameraFocusMode.ProgressiveConstantTime:
 					if (_focuspath == null || newfocus != _focuspath.GetFinishPoint())
 					{
@@ -625,8 +629,8 @@ namespace ZalriRel
             int height = pp.BackBufferHeight;
             SurfaceFormat format = pp.BackBufferFormat;
 
-            _resolvedbackgroud = new ResolveTexture2D(
-                this.Engine.GraphicsDevice, width, height, 1, format);
+            _resolvedbackgroud = new Texture2D(
+                this.Engine.GraphicsDevice, width, height, false, format);
 
 			this.Engine.GraphicsDevice.ResolveBackBuffer(_resolvedbackgroud);
 		}
@@ -638,12 +642,9 @@ namespace ZalriRel
 				return;
 			}
 
-            // SaveState keeps the caller's render states; alpha test with Greater than 0 skips
-            // fully transparent texels of the copy.
-            _spritebatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.SaveState);
-            this.Engine.GraphicsDevice.RenderState.AlphaTestEnable = true;
-            this.Engine.GraphicsDevice.RenderState.ReferenceAlpha = 0;
-            this.Engine.GraphicsDevice.RenderState.AlphaFunction = CompareFunction.Greater;
+            // Premultiplied alpha blending leaves the target as it is under fully transparent
+            // texels of the copy, as an alpha test with Greater than 0 did.
+            _spritebatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
 
             // To clear transparent areas (caused by rolling images)
             _spritebatch.Draw(_resolvedbackgroud,
@@ -779,6 +780,25 @@ namespace ZalriRel
 		}
 
         /// <summary>
+        /// Draws a texture, or the source part of it, over the whole camera or the destination, on
+        /// the background.
+        /// </summary>
+        public void DrawTexture(Texture2D texture)
+        {
+            DrawTexture(texture, null, null, CameraDrawMode.Background);
+        }
+
+        public void DrawTexture(Texture2D texture, Rectangle source)
+        {
+            DrawTexture(texture, source, null, CameraDrawMode.Background);
+        }
+
+        public void DrawTexture(Texture2D texture, Rectangle source, Rectangle destination)
+        {
+            DrawTexture(texture, source, destination, CameraDrawMode.Background);
+        }
+
+        /// <summary>
         /// Draws a texture using custom source and dest rectangles. 
         /// Built for speed. Can't be rotated neither zoomed.
         /// </summary>
@@ -787,7 +807,7 @@ namespace ZalriRel
             Rectangle? destination, 
             CameraDrawMode coordmode)
         {
-            DrawTexture(texture, source, destination, coordmode, SpriteBlendMode.AlphaBlend);
+            DrawTexture(texture, source, destination, coordmode, BlendState.AlphaBlend);
         }
 		
 		public void DrawTexture(Texture2D texture,
@@ -803,7 +823,7 @@ namespace ZalriRel
             Rectangle? source,
             Rectangle? destination,
             CameraDrawMode coordmode,
-			SpriteBlendMode blendmode)
+			BlendState blendmode)
         {
             Rectangle src;
             if (source.HasValue)
@@ -894,21 +914,21 @@ namespace ZalriRel
 			// Three separate batches run in a fixed order: background and foreground use
 			// ScreenMatrix and world uses TransformationMatrix. Each queue is emptied, so a call
 			// draws once.
-			_spritebatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, ScreenMatrix);
+			_spritebatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, ScreenMatrix);
 			while(_drawsBackground.Count > 0)
 			{
 				_drawsBackground.Dequeue()();
 			}
             _spritebatch.End();
             
-            _spritebatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, TransformationMatrix);
+            _spritebatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, TransformationMatrix);
             while (_drawsWorld.Count > 0)
             {
                 _drawsWorld.Dequeue()();
             }
             _spritebatch.End();
 
-            _spritebatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, ScreenMatrix);
+            _spritebatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, ScreenMatrix);
             while (_drawsForeground.Count > 0)
             {
                 _drawsForeground.Dequeue()();

@@ -28,7 +28,7 @@ namespace ZalriRel
             SurfaceFormat sf = pp.BackBufferFormat;
             // Uses the back buffer format so the offscreen image matches what the screen would
             // show.
-            _target = new RenderTarget2D(this.Engine.GraphicsDevice, this.Rectangle.Width, this.Rectangle.Height, 1, sf);
+            _target = new RenderTarget2D(this.Engine.GraphicsDevice, this.Rectangle.Width, this.Rectangle.Height, false, sf, DepthFormat.None);
             this._originaldestination = cam.Destination;
         }
 
@@ -38,13 +38,13 @@ namespace ZalriRel
         /// </summary>
         public void StartRendering()
         {
-            Engine.GraphicsDevice.SetRenderTarget(0, this._target);
+            Engine.GraphicsDevice.SetRenderTarget(this._target);
             _cam.Destination = this.Rectangle;
         }
 
         public void StopRendering()
         {
-            Engine.GraphicsDevice.SetRenderTarget(0, null);
+            Engine.GraphicsDevice.SetRenderTarget(null);
             _cam.Destination = this._originaldestination;
         }
 

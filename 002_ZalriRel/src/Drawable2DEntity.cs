@@ -41,6 +41,14 @@ namespace ZalriRel
         public Rectangle WorldRectangle { get { return new Rectangle((int)(Location.X - CurrentSprite.Width / 2), (int)(Location.Y - CurrentSprite.Height / 2), CurrentSprite.Width, CurrentSprite.Height); } }
         #endregion
 
+        /// <summary>
+        /// An entity without a data file, for subclasses that draw themselves.
+        /// </summary>
+        public Drawable2DEntity(Engine engine)
+            : this(engine, null)
+        {
+        }
+
         public Drawable2DEntity(Engine engine, string filename)
             : base(engine)
         {

@@ -15,7 +15,7 @@ namespace ZalriRel
         Effect EdgeDetectFX;   // effect file
         RenderTarget2D normalDepthRenderTarget;
         RenderTarget2D sceneRenderTarget;
-        ResolveTexture2D resolveTarget;
+        Texture2D resolveTarget;
 
         public EdgeDetectEffect(Engine engine, Viewport vp): base(engine, vp) { }
 
@@ -30,17 +30,17 @@ namespace ZalriRel
 
             // create the scene render target
             sceneRenderTarget = new RenderTarget2D(Engine.GraphicsDevice,
-                pp.BackBufferWidth, pp.BackBufferHeight, 1,
-                pp.BackBufferFormat, pp.MultiSampleType, pp.MultiSampleQuality);
+                pp.BackBufferWidth, pp.BackBufferHeight, false,
+                pp.BackBufferFormat, DepthFormat.Depth24, pp.MultiSampleCount, RenderTargetUsage.DiscardContents);
 
             // create the scene normals and depth render target
             normalDepthRenderTarget = new RenderTarget2D(Engine.GraphicsDevice,
-                pp.BackBufferWidth, pp.BackBufferHeight, 1,
-                pp.BackBufferFormat, pp.MultiSampleType, pp.MultiSampleQuality);
+                pp.BackBufferWidth, pp.BackBufferHeight, false,
+                pp.BackBufferFormat, DepthFormat.Depth24, pp.MultiSampleCount, RenderTargetUsage.DiscardContents);
 
             // create the resolve new render target
-            resolveTarget = new ResolveTexture2D(Engine.GraphicsDevice,
-                pp.BackBufferWidth, pp.BackBufferHeight, 1,
+            resolveTarget = new Texture2D(Engine.GraphicsDevice,
+                pp.BackBufferWidth, pp.BackBufferHeight, false,
                 pp.BackBufferFormat);
         }
 
@@ -54,16 +54,16 @@ namespace ZalriRel
             // what gets drawn below.
             Engine.GraphicsDevice.ResolveBackBuffer(resolveTarget);
 
-            Engine.GraphicsDevice.SetRenderTarget(0, normalDepthRenderTarget);
+            Engine.GraphicsDevice.SetRenderTarget(normalDepthRenderTarget);
             Engine.GraphicsDevice.Clear(Color.Black);
 
-            Engine.GraphicsDevice.SetRenderTarget(0, sceneRenderTarget);
+            Engine.GraphicsDevice.SetRenderTarget(sceneRenderTarget);
             Engine.GraphicsDevice.Clear(new Color(1.0f, 1.0f, 1.0f, 0.0f));
 
             // ScreenResolution follows the scene target, which has the back buffer size fixed in
             // LoadContent.
             Vector2 res = new Vector2(sceneRenderTarget.Width, sceneRenderTarget.Height);
-            Texture2D normDepth = normalDepthRenderTarget.GetTexture();
+            Texture2D normDepth = normalDepthRenderTarget;
             EdgeDetectFX.Parameters["EdgeWidth"].SetValue(1f);
             EdgeDetectFX.Parameters["EdgeIntensity"].SetValue(3f);
             EdgeDetectFX.Parameters["ScreenResolution"].SetValue(res);
@@ -74,24 +74,17 @@ namespace ZalriRel
 
             // In Deferred mode the sprite is drawn only at spriteBatch.End, so the effect pass
             // starts before End and ends after it. Blend mode None writes the pixels opaque.
-            spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.None);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque, null, null, null, EdgeDetectFX);
 
-            EdgeDetectFX.Begin();
-            // Only the first pass of the technique is used.
-            EdgeDetectFX.CurrentTechnique.Passes[0].Begin();
 
             // With the target set back to null, the sprite draw lands on the back buffer.
-            Engine.GraphicsDevice.SetRenderTarget(0, null);
+            Engine.GraphicsDevice.SetRenderTarget(null);
             spriteBatch.Draw(resolveTarget, Vector2.Zero, Color.White);
 
-            Engine.GraphicsDevice.RenderState.StencilEnable = false;
+            Engine.GraphicsDevice.DepthStencilState = DepthStencilState.None;
 
             spriteBatch.End();
 
-            EdgeDetectFX.CurrentTechnique.Passes[0].End();
-
-            // Call End on the effect to signal that we are done using it.
-            EdgeDetectFX.End();
 
         }
     }

@@ -363,8 +363,7 @@ namespace ZalriRel
             ProcessXML(filename);
             
             Scene3D = new Scene3DEngine(this);
-            Graphics.MinimumVertexShaderProfile = ShaderProfile.VS_2_0;
-            Graphics.MinimumPixelShaderProfile = ShaderProfile.PS_2_0;
+            Graphics.GraphicsProfile = GraphicsProfile.HiDef;
             this._controls = new InputControlManager(this);
             this._netmanager = new NetworkManager(this);
             this._titleSafe = new TitleSafer(this);
@@ -439,7 +438,7 @@ namespace ZalriRel
         /// <summary>
         /// New loading screen settings.
         /// </summary>
-        public enum LoadingScreenMode { Hide = 0, Show = 1 };
+        public enum LoadingScreenMode { Hide = 0, Show = 1, WithMenuReturn, Reload };
         /// <summary>
         /// The content is not loaded here. The loader is stored and runs in EndDraw of the next
         /// frame, after the loading screen has been drawn once. The performance monitor is
@@ -448,7 +447,7 @@ namespace ZalriRel
         public void LoadNewContent(LoadingScreenMode loadingscreen, ContentLoader loader, EngineClearMode clearmode)
         {
             this.Clear(clearmode);
-            this._status.ShowLoadingScreen = (loadingscreen == LoadingScreenMode.Show);
+            this._status.ShowLoadingScreen = (loadingscreen != LoadingScreenMode.Hide);
             this._contentloader = loader;
             if (this.ShowPerfMonitor)
             {
@@ -791,7 +790,7 @@ namespace ZalriRel
             _physics.UnregisterAll2D();
             _physics.UnregisterAll3D();
 
-            if (clearmode != EngineClearMode.PreserveAudio)
+            if (clearmode == EngineClearMode.ClearAll)
             {
                 foreach (KeyValuePair<string, XACT> pair in this._xacts)
                 {

@@ -41,15 +41,20 @@ namespace ZalriRel
     /// </summary>
     public enum EntDrawMode
     {
-        World, CameraBackground, CameraForeground
+        World, CameraBackground, CameraForeground,
+        /// <summary>
+        /// Board backdrop and plain screens are drawn in the world; moving pieces in camera space and
+        /// overlays over all are drawn in the foreground.
+        /// </summary>
+        Static = World, Normal = World, Dynamic = CameraForeground, PostAll = CameraForeground
     }
 
     public enum EngineClearMode
     {
         /// <summary>
-        /// PreserveAudio clears everything except audio.
+        /// Only ClearAll clears the audio as well; every other mode keeps it loaded.
         /// </summary>
-        ClearAll, PreserveAudio
+        ClearAll, PreserveAudio, FullClear, Force, Slow
     }
 
     /// <summary>
@@ -157,11 +162,12 @@ namespace ZalriRel
 
 
     /// <summary>
-    /// InOut and OutIn chain two fades, in the order their names give.
+    /// InOut and OutIn chain two fades, in the order their names give. None is the resting mode
+    /// and fades in; PingPong fades out and back in.
     /// </summary>
     public enum FadeMode
     {
-        In, Out, InOut, OutIn
+        In, Out, InOut, OutIn, None, PingPong = OutIn
     };
 
     /// <summary>

@@ -21,7 +21,7 @@ namespace ZalriRel
         /// <summary>
         /// ResolveTexture a renderizar
         /// </summary>
-        private ResolveTexture2D resolveTarget;
+        private Texture2D resolveTarget;
 
         /// <summary>
         /// Intentisidad del efecto
@@ -59,7 +59,7 @@ namespace ZalriRel
             _initcounter = time * 1000;
 
             // The starting light depends on the Mode set before this call, so set Mode first.
-            if (Mode == FadeMode.None || Mode == FadeMode.InOut)
+            if (Mode == FadeMode.None || Mode == FadeMode.In || Mode == FadeMode.InOut)
                 _light = 0f;
             else
                 _light = 1f;
@@ -82,7 +82,7 @@ namespace ZalriRel
             int width = pp.BackBufferWidth;
             int height = pp.BackBufferHeight;
             SurfaceFormat format = pp.BackBufferFormat;
-            resolveTarget = new ResolveTexture2D(Engine.GraphicsDevice, width, height, 1, format);
+            resolveTarget = new Texture2D(Engine.GraphicsDevice, width, height, false, format);
         }
 
         /// <summary>
@@ -100,9 +100,7 @@ namespace ZalriRel
             Engine.GraphicsDevice.ResolveBackBuffer(resolveTarget);
 
             // Begin render with effect
-            spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Immediate, SaveStateMode.SaveState);
-            fadeEffect.Begin();
-            fadeEffect.CurrentTechnique.Passes[0].Begin();
+            spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.Opaque, null, null, null, fadeEffect);
 
             // Selecciona la intensidad del efecto
             fadeEffect.Parameters["light"].SetValue(_light);
@@ -111,8 +109,6 @@ namespace ZalriRel
             spriteBatch.Draw(resolveTarget, new Rectangle(0, 0, _vp.Width, _vp.Height), new Rectangle(_vp.X, _vp.Y, _vp.Width, _vp.Height), Color.White);
 
             // End render with effect
-            fadeEffect.CurrentTechnique.Passes[0].End();
-            fadeEffect.End();
             spriteBatch.End();
 
             Engine.GraphicsDevice.Viewport = v;
@@ -155,7 +151,7 @@ namespace ZalriRel
 
             // In these modes the light is inverted so it rises as the counter falls. This runs
             // after the mode switch, so InOut inverts only during its first half.
-            if (Mode == FadeMode.None || Mode == FadeMode.InOut)
+            if (Mode == FadeMode.None || Mode == FadeMode.In || Mode == FadeMode.InOut)
                 _light = 1 - _light;
         }
     }

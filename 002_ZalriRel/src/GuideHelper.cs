@@ -14,7 +14,7 @@ namespace ZalriRel
 
     public static bool Showing { get; set; }
 
-    public static void Notification(PlayerIndex player, string header, string text)
+    public static void Notification(this PlayerIndex player, string header, string text)
     {
       if (Guide.IsVisible)
         return;

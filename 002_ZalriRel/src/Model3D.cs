@@ -69,10 +69,9 @@ namespace ZalriRel
 			{
 				// Sets up opaque, depth-tested drawing, since earlier SpriteBatch use can leave
 				// alpha blending on and depth testing off.
-				RenderState rs = Engine.Instance.GraphicsDevice.RenderState;
-				rs.AlphaBlendEnable = false;
-				rs.AlphaTestEnable = false;
-				rs.DepthBufferEnable = true;
+				GraphicsDevice rs = Engine.Instance.GraphicsDevice;
+				rs.BlendState = BlendState.Opaque;
+				rs.DepthStencilState = DepthStencilState.Default;
 				if (transforms == null || numBones != this.Model.Bones.Count)
 				{
 					transforms = new Matrix[this.Model.Bones.Count];

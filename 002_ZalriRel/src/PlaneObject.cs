@@ -24,7 +24,7 @@ namespace ZalriRel
             // makes a fixed plane that the body never moves.
             p_skin = new CollisionSkin(null);
             // The plane faces up, with its position set by the distance d.
-            p_skin.AddPrimitive(new Plane(Vector3.Up, d), 
+            p_skin.AddPrimitive(new JigLibX.Geometry.Plane(Vector3.Up, d), 
                 new MaterialProperties(0.2f, 0.7f, 0.6f));
             PhysicsSystem.CurrentPhysicsSystem.CollisionSystem.AddCollisionSkin(p_skin);
         }

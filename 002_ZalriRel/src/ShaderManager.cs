@@ -60,7 +60,7 @@ namespace ZalriRel
                     {
                         // Each mesh effect gets its own clone, so parameters set for one mesh do
                         // not leak into another.
-                        Effect newEffect = Shaders[effect].Clone(Shaders[effect].GraphicsDevice);
+                        Effect newEffect = Shaders[effect].Clone();
                         // Only copies texture settings when the target shader declares those
                         // parameters.
                         if (newEffect.Parameters["Texture"] != null)

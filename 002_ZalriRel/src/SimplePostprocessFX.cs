@@ -22,7 +22,7 @@ namespace ZalriRel
 		private SpriteBatch		    spriteBatch;	//  our spritebatch object
         private String _shader;                     //  shader to load
 		private Effect			    PostEffect;	    //  the post process effect we use 
-		private ResolveTexture2D	resolveTarget;  //  our target on wich we resolve the current scene to
+		private Texture2D	resolveTarget;  //  our target on wich we resolve the current scene to
         private RenderTarget2D      renderTarget;   //  our render target to draw things into
 
 
@@ -60,8 +60,8 @@ namespace ZalriRel
             Int32 width = pp.BackBufferWidth;
             Int32 Height = pp.BackBufferHeight;
             SurfaceFormat format = pp.BackBufferFormat;
-            resolveTarget = new ResolveTexture2D(Engine.GraphicsDevice, width, Height, 1, format);
-            renderTarget = new RenderTarget2D(Engine.GraphicsDevice, width, Height, 1, format);
+            resolveTarget = new Texture2D(Engine.GraphicsDevice, width, Height, false, format);
+            renderTarget = new RenderTarget2D(Engine.GraphicsDevice, width, Height, false, format, DepthFormat.None);
         }
 
 		/// <summary>
@@ -85,12 +85,10 @@ namespace ZalriRel
 			 * complex models).
 			 * 
 			 */
-			spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+			spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque, null, null, null, PostEffect);
 
 			// Only the first pass of the current technique is applied; further passes in the
 			// shader are ignored.
-			PostEffect.Begin();
-			PostEffect.CurrentTechnique.Passes[0].Begin();
 
 			// The viewport area of the resolved frame is drawn at the same size to the top left
 			// corner of the current target, with blending off so it replaces what was there.
@@ -100,8 +98,6 @@ namespace ZalriRel
 				new Rectangle(_vp.X, _vp.Y, _vp.Width, _vp.Height), 
 				Color.White );
 
-			PostEffect.CurrentTechnique.Passes[0].End();
-			PostEffect.End();
 			spriteBatch.End();
 		}	    
     }

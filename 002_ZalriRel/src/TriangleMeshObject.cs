@@ -94,9 +94,9 @@ namespace ZalriRel
                     // The offset is in bytes. Reading Vector3s with the vertex stride takes only
                     // the first 12 bytes of each vertex, so the position must be the first
                     // element.
-                    mesh.VertexBuffer.GetData(part.StreamOffset + part.BaseVertex * part.VertexStride,
+                    part.VertexBuffer.GetData(part.VertexOffset * part.VertexBuffer.VertexDeclaration.VertexStride,
                                               meshVertices, 0, part.NumVertices,
-                                              part.VertexStride);
+                                              part.VertexBuffer.VertexDeclaration.VertexStride);
 
                     // Transform all the vertices by the current bone transform.
                     for (int i = 0; i < meshVertices.Length; i++)
@@ -113,13 +113,13 @@ namespace ZalriRel
                     // Pull the indices out of the mesh.
 
                     // (Ignore the 32bit stuff.....)
-                    if (mesh.IndexBuffer.IndexElementSize == IndexElementSize.SixteenBits)
+                    if (part.IndexBuffer.IndexElementSize == IndexElementSize.SixteenBits)
                     {
                         // Three indices per primitive, so parts must be triangle lists.
                         short[] meshIndices = new short[part.PrimitiveCount * 3];
                         // StartIndex counts indices, and each 16-bit index is 2 bytes. StartIndex
                         // 30 starts at byte 60.
-                        mesh.IndexBuffer.GetData(part.StartIndex * 2, meshIndices,
+                        part.IndexBuffer.GetData(part.StartIndex * 2, meshIndices,
                             0, part.PrimitiveCount * 3);
 
                         // filling it all into our new trianglevertexindices arrays

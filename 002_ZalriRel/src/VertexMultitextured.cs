@@ -22,10 +22,10 @@ namespace ZalriRel
         // Describe the layout of this vertex structure.
         public static VertexElement[] VertexElements = new VertexElement[]
 	        {
-		        new VertexElement(0, 0,  VertexElementFormat.Vector3, VertexElementMethod.Default, VertexElementUsage.Position, 0),
-		        new VertexElement(0, 12, VertexElementFormat.Vector3, VertexElementMethod.Default, VertexElementUsage.Normal, 0),
-		        new VertexElement(0, 24, VertexElementFormat.Vector2, VertexElementMethod.Default, VertexElementUsage.TextureCoordinate, 0),
-		        new VertexElement(0, 32, VertexElementFormat.Vector4, VertexElementMethod.Default, VertexElementUsage.TextureCoordinate, 1)
+		        new VertexElement(0,  VertexElementFormat.Vector3, VertexElementUsage.Position, 0),
+		        new VertexElement(12, VertexElementFormat.Vector3, VertexElementUsage.Normal, 0),
+		        new VertexElement(24, VertexElementFormat.Vector2, VertexElementUsage.TextureCoordinate, 0),
+		        new VertexElement(32, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 1)
 	        };
     }
 }

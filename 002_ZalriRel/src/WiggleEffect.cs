@@ -31,7 +31,7 @@ namespace ZalriRel
 		/// never drawn into.
 		/// </summary>
 		private Effect			    wiggleEffect;	//  the wiggle effect we use 
-		private ResolveTexture2D	resolveTarget;  //  our target on wich we resolve the current scene to
+		private Texture2D	resolveTarget;  //  our target on wich we resolve the current scene to
         private RenderTarget2D      renderTarget;   //  our render target to draw things into
 
         /* Member variables */
@@ -66,8 +66,8 @@ namespace ZalriRel
             Int32 width = pp.BackBufferWidth;
             Int32 Height = pp.BackBufferHeight;
             SurfaceFormat format = pp.BackBufferFormat;
-            resolveTarget = new ResolveTexture2D(Engine.GraphicsDevice, width, Height, 1, format);
-            renderTarget = new RenderTarget2D(Engine.GraphicsDevice, width, Height, 1, format);
+            resolveTarget = new Texture2D(Engine.GraphicsDevice, width, Height, false, format);
+            renderTarget = new RenderTarget2D(Engine.GraphicsDevice, width, Height, false, format, DepthFormat.None);
 		}
 
 		/// <summary>
@@ -91,12 +91,10 @@ namespace ZalriRel
 			 * complex models).
 			 * 
 			 */
-			spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+			spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque, null, null, null, wiggleEffect);
 
 			// The effect is begun inside the sprite batch so its first pass applies to the sprite
 			// quad drawn below; Begin and End must pair in reverse order.
-			wiggleEffect.Begin();
-			wiggleEffect.CurrentTechnique.Passes[0].Begin();
 
             wiggleEffect.Parameters["fTimer"].SetValue(m_Timer);
 
@@ -109,8 +107,6 @@ namespace ZalriRel
 				new Rectangle(_vp.X, _vp.Y, _vp.Width, _vp.Height), 
 				Color.White );
 
-			wiggleEffect.CurrentTechnique.Passes[0].End();
-			wiggleEffect.End();
 			spriteBatch.End();
 		}
 
