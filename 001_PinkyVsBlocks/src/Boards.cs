@@ -135,7 +135,7 @@ namespace PinkyVsBlocks
             game.RegisterDrawable2DEntity(_block, _camgame.Name);
             game.RegisterDrawable2DEntity(teleport, _camgame.Name, 1);
 
-            tfont = new TextureFont(game, @"ents/abcd.xml");
+            tfont = new TextureFont(game, @"Ents/abcd.xml");
             game.RegisterDrawable2DEntity(tfont);
 
             Engine.PlaySound("xact", "sb1", "gametheme","theme"); 

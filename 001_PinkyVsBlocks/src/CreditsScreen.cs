@@ -8,10 +8,10 @@ namespace PinkyVsBlocks
 		PinkyvsBlocks _game;
 		Drawable2DEntity _navcontrols;
 
-		public CreditsScreen (PinkyvsBlocks game):base(game,"Ents\\credits.xml")
+		public CreditsScreen (PinkyvsBlocks game):base(game,"Ents/credits.xml")
 		{
 			_game = game;
-			_navcontrols = new Drawable2DEntity(Engine,"ents/menus/navigation.xml");
+			_navcontrols = new Drawable2DEntity(Engine,"Ents/menus/navigation.xml");
 		}
 
 		protected override void ContentLoader()

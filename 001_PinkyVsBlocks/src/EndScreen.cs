@@ -7,7 +7,7 @@ namespace PinkyVsBlocks
 	{
 		private PinkyvsBlocks _game;
 
-		public EndScreen (PinkyvsBlocks game):base(game,"Ents\\end.xml")
+		public EndScreen (PinkyvsBlocks game):base(game,"Ents/end.xml")
 		{
 			_game = game;
 		}

@@ -11,7 +11,7 @@ namespace PinkyVsBlocks
 		private PinkyvsBlocks _game;
 		private int _page;
 
-		public HelpScreen (PinkyvsBlocks game):base(game,"Ents\\help.xml")
+		public HelpScreen (PinkyvsBlocks game):base(game,"Ents/help.xml")
 		{
 			_game = game;
 			_page = 1;

@@ -80,9 +80,9 @@ namespace PinkyVsBlocks
         protected override void ContentLoader()
         {
             base.ContentLoader();
-            _background = Content.Load<Texture2D>("content/screens/lobbybg");
-            _text = Content.Load<Texture2D>("content/screens/lobbytext" + Engine.Locales.GetTail());
-            tfont=new TextureFont(Engine,"ents/abcd.xml");
+            _background = Content.Load<Texture2D>("Content/screens/lobbybg");
+            _text = Content.Load<Texture2D>("Content/screens/lobbytext" + Engine.Locales.GetTail());
+            tfont=new TextureFont(Engine,"Ents/abcd.xml");
             Engine.RegisterDrawable2DEntity(tfont);
         }
 

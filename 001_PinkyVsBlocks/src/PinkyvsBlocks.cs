@@ -492,7 +492,7 @@ namespace PinkyVsBlocks
             }
             else
             {
-                AddMenu("multimode", new Menu2D(this, @"ents/menus/NewGameMultiType.xml", null));
+                AddMenu("multimode", new Menu2D(this, @"Ents/menus/NewGameMultiType.xml", null));
                 if (Guide.IsTrialMode)
                 {
                     SetMenuItemAction("multimode", "normal", delegate
@@ -622,7 +622,7 @@ namespace PinkyVsBlocks
                 ShowMenu("optionsmenu");
             });
 
-            AddMenu("optionsmenu", new Menu2D(this, @"Ents\menus\gameoptionsmenu.xml", "gamepause"));
+            AddMenu("optionsmenu", new Menu2D(this, @"Ents/menus/gameoptionsmenu.xml", "gamepause"));
             SetMenuItemAction("optionsmenu", "musiccontrol", delegate
             {
                 SetVolume(@"xact", "Music", ((MenuItem2DMovableControl)Menus["optionsmenu"].Items["musiccontrol"]).Value);
@@ -657,7 +657,7 @@ namespace PinkyVsBlocks
                 Cameras2D["playertwofull"], ControlPinkyB, ControlBlocksB, DifficultyLevel.Normal);
             RegisterDrawable2DEntity(_boards1, "playeronegame");
             RegisterDrawable2DEntity(_boards2, "playertwogame");
-            Drawable2DEntity separator = new Drawable2DEntity(this, @"ents/separator.xml");
+            Drawable2DEntity separator = new Drawable2DEntity(this, @"Ents/separator.xml");
             RegisterDrawable2DEntity(separator, "alwaysontop");
 
         }

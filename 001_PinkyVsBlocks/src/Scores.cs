@@ -94,10 +94,10 @@ namespace PinkyVsBlocks {
             Save();
         }
         protected override void ContentLoader() {
-            this._font = new TextureFont(Engine, @"ents/abcd.xml");
-            this._fondo = this.Content.Load<Texture2D>(@"content/screens/fondomenu");
+            this._font = new TextureFont(Engine, @"Ents/abcd.xml");
+            this._fondo = this.Content.Load<Texture2D>(@"Content/screens/fondomenu");
             this._font.LoadContent();
-            this._navcontrols = new Drawable2DEntity(Engine, @"ents/menus/navigation.xml");
+            this._navcontrols = new Drawable2DEntity(Engine, @"Ents/menus/navigation.xml");
             this._navcontrols.LoadContent();
             this._navcontrols.DrawMode = EntDrawMode.PostAll;
             base.ContentLoader();

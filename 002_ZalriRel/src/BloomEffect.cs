@@ -13,7 +13,7 @@ namespace ZalriRel
         /// <param name="engine">Motor</param>
         /// <param name="vp">Puerto de imagen a renderizar</param>
         public BloomEffect(Engine engine, Viewport vp)
-            : base(engine, "content/effects/postprocess/bloom", vp)
+            : base(engine, "Content/Effects/Postprocess/bloom", vp)
         { }
     }
 }

@@ -31,9 +31,9 @@ namespace ZalriRel
             this.Effects.Add("Bloom", new BloomEffect((Engine.Instance), this._vp));
             this.Effects.Add("EdgeDetect", new EdgeDetectEffect(Engine.Instance, this._vp));
             this.Effects.Add("Wiggle", new WiggleEffect(Engine.Instance, this._vp));
-            this.Effects.Add("BlackAndWhite", new SimplePostprocessFX(Engine.Instance, "content/effects/postprocess/blackwhite", this._vp));
-            this.Effects.Add("RadiantBlur", new SimplePostprocessFX(Engine.Instance, "content/effects/postprocess/radiantblur", this._vp));
-            this.Effects.Add("Cartoon", new SimplePostprocessFX(Engine.Instance, "content/effects/postprocess/cartoon", this._vp));
+            this.Effects.Add("BlackAndWhite", new SimplePostprocessFX(Engine.Instance, "Content/Effects/Postprocess/blackwhite", this._vp));
+            this.Effects.Add("RadiantBlur", new SimplePostprocessFX(Engine.Instance, "Content/Effects/Postprocess/radiantblur", this._vp));
+            this.Effects.Add("Cartoon", new SimplePostprocessFX(Engine.Instance, "Content/Effects/Postprocess/cartoon", this._vp));
             this.Effects.Add("Fade", new FadeEffect(Engine.Instance, this._vp));
 
 

@@ -29,7 +29,7 @@ namespace ZalriRel
         }
         protected override void ContentLoader()
         {
-            this._bgTex = this.Engine.Content.Load<Texture2D>("content/titlesafe");
+            this._bgTex = this.Engine.Content.Load<Texture2D>("Content/titlesafe");
         }
 
         protected override void Drawer(Camera2D cam)
