@@ -121,10 +121,6 @@ namespace PinkyVsBlocks
 
             currentboard = 0;
             _countdownstart = 3000;
-            if (IsTutorial)
-            {
-                _countdownstart += 4000;
-            }
 
             _aimedteleport = new Vector2();
 
@@ -170,6 +166,7 @@ namespace PinkyVsBlocks
             {
                 case DifficultyLevel.Tutorial:
                     IsTutorial = true;
+                    _countdownstart += 4000;
                     _pinkylives = 15;
                     _downtimescale = 1;
                     break;
@@ -1360,11 +1357,10 @@ namespace PinkyVsBlocks
                             {
                                 try
                                 {
-                                    // SaveGame runs on its own thread and reads the live board and
-                                    // Pinky state while the game keeps updating. _countdownsaving
-                                    // keeps the "saving" text on screen for 2.5 seconds.
-                                    System.Threading.Thread thread = new System.Threading.Thread(SaveGame); //We use a thread to not overload the game while it writes progress to a file
-                                    thread.Start();
+                                    // SaveGame runs here, before the board is rebuilt, so it reads one
+                                    // consistent state. _countdownsaving keeps the "saving" text on
+                                    // screen for 2.5 seconds.
+                                    SaveGame();
                                     _countdownsaving = 2500;
                                 }
                                 catch (Exception)
@@ -1506,13 +1502,15 @@ namespace PinkyVsBlocks
                 {
                     if (!IsTutorial)
                     {
-                        PinkyGame.EndScreenLoader();
+                        if (!PAUSED)
+                            PinkyGame.EndScreenLoader();
                         PAUSED = true;
                         return;
                     }
                     else
                     {
                         Engine.LoadNewContent(Engine.LoadingScreenMode.Show, PinkyGame.MainMenuLoader, EngineClearMode.FullClear);
+                        return;
                     }
                 }
                 else
@@ -1944,7 +1942,7 @@ namespace PinkyVsBlocks
                             }
                             else
                             {
-                                if (_aimedtelecol >= board.Width)
+                                if (_aimedtelecol >= board.Width - 1)
                                 {
                                     _aimedtelecol = board.Width - 2;
                                 }
@@ -1967,7 +1965,7 @@ namespace PinkyVsBlocks
                         }
                         else
                         {
-                            if (!(controllerpinky.PrevState.StickRight.X < -0.25f) || !controllerwarning && _repeatelapsedmove > (1.25 - Math.Abs(controllerpinky.StickLeft.X)) * 100)
+                            if (!(controllerpinky.PrevState.StickRight.X < -0.25f) || !controllerwarning && _repeatelapsedmove > (1.25 - Math.Abs(controllerpinky.StickRight.X)) * 100)
                             {
                                 _repeatelapsedmove = 0;
                                 _aimedtelecol--;
@@ -1991,7 +1989,7 @@ namespace PinkyVsBlocks
                         }
                         else
                         {
-                            if (!(controllerpinky.PrevState.StickRight.X > 0.25f) || !controllerwarning && _repeatelapsedmove > (1.25 - Math.Abs(controllerpinky.StickLeft.X)) * 100)
+                            if (!(controllerpinky.PrevState.StickRight.X > 0.25f) || !controllerwarning && _repeatelapsedmove > (1.25 - Math.Abs(controllerpinky.StickRight.X)) * 100)
                             {
                                 _repeatelapsedmove = 0;
                                 _aimedtelecol++;

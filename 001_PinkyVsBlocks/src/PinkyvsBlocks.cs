@@ -357,6 +357,8 @@ namespace PinkyVsBlocks
                 }
                 else
                 {
+                    ControlPinkyA = _singlegameownerpi;
+                    ControlBlocksA = _singlegameownerpi;
                     LoadNewContent(Engine.LoadingScreenMode.WithMenuReturn, delegate
                     {
                         PlayGameLoaderSingleScreen(null, DifficultyLevel.Normal);

@@ -379,6 +379,7 @@ namespace ZalriRel
             SetResolution(PrefResolution);
             EngineComponents.Add(_controls);
             EngineComponents.Add(_physics);
+            EngineComponents.Add(_netmanager);
             this.Components.Add(new Microsoft.Xna.Framework.GamerServices.GamerServicesComponent(this));
             base.Initialize();
         }
@@ -784,6 +785,7 @@ namespace ZalriRel
             this.EngineComponents.Clear();
             this.EngineComponents.Add(_controls);
             this.EngineComponents.Add(_physics);
+            this.EngineComponents.Add(_netmanager);
             this.Scene2D.Clear();
             this.Scene3D.Clear();
             this._menus.Clear();
@@ -883,6 +885,7 @@ namespace ZalriRel
                 if (SimulatorView2D)
                 {
                     _simulatorView2D.Offset = Cameras2D["fullscreen"].Offset;
+                    _simulatorView2D.Draw();
                 }
                 
             }
@@ -900,7 +903,7 @@ namespace ZalriRel
         }
         /// <summary>
         /// Sealed so the content load always runs after the frame is presented. The loader runs at
-        /// most once per request because ContentLoaded is set right after it, even when no loader
+        /// most once per request because ContentLoaded is set right before it, even when no loader
         /// is stored.
         /// </summary>
         protected sealed override void EndDraw()
@@ -908,15 +911,25 @@ namespace ZalriRel
             base.EndDraw();
             if (!this._status.ContentLoaded)
             {
+                // Marked loaded before the loader runs, so a loader that asks for other content
+                // leaves that request pending for the next frame.
+                this._status.ContentLoaded = true;
                 if (this._contentloader != null)
                 {
-                    this._contentloader();
+                    try
+                    {
+                        this._contentloader();
+                    }
+                    catch (Exception) when (!this._status.ContentLoaded)
+                    {
+                        // The loader asked for other content, and the clear of that request
+                        // removed what it was still building; the new request runs instead.
+                    }
                 }
                 if (this._status.ShowLoadingScreen)
                 {
                     UnregisterDrawable2DEntity(this._loadscreen);
                 }
-                this._status.ContentLoaded = true;
             }
             // Draw and EndDraw together time one frame; the timing event is only opened when the
             // monitor is shown.

@@ -47,6 +47,9 @@ namespace ZalriRel
         /// </summary>
         public void Register2DEntity(Physical2DEntity entity)
         {
+            // Registering an entity again leaves it registered once.
+            if (this._entities2D.Contains(entity))
+                return;
             if(entity.PBody != null)
                 this._physicsSimulator2D.Add(entity.PBody);
             if (entity.PGeom != null)

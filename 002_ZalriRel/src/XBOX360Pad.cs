@@ -490,11 +490,12 @@ namespace ZalriRel
      }
 
     /// <summary>
-     /// Returns the correct controller for the player. If the player index
-    /// is not valid, it should return null.
+     /// Returns the correct controller for the player. Index 4, the keyboard's virtual pad, gets
+    /// the controller that merges it with the pads. Any other invalid index returns null.
     /// </summary>
      public GameController GetPlayerController(PlayerIndex  pi)
      {
+        if ((int)pi == (int)ControllerIndex.Any) return AnyController;
         if (ControllerA.Owner == pi) return ControllerA;
         if (ControllerB.Owner == pi) return ControllerB;
         if (ControllerC.Owner == pi) return ControllerC;
