@@ -399,8 +399,11 @@ namespace JigLibX.Physics
             {
                 rigid.Position = Primitive.ToJitter(pos);
                 rigid.Orientation = Primitive.ToJitter(orient);
-                rigid.Velocity = JVector.Zero;
-                rigid.AngularVelocity = JVector.Zero;
+                if (!immovable)
+                {
+                    rigid.Velocity = JVector.Zero;
+                    rigid.AngularVelocity = JVector.Zero;
+                }
             }
         }
 

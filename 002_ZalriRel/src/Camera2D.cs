@@ -799,6 +799,14 @@ namespace ZalriRel
         }
 
         /// <summary>
+        /// Writes text with a sprite font on the foreground, in screen coordinates.
+        /// </summary>
+        public void DrawString(SpriteFont font, string text, Vector2 position, Color color)
+        {
+            _drawsForeground.Enqueue(new DrawCall(() => _spritebatch.DrawString(font, text, position, color)));
+        }
+
+        /// <summary>
         /// Draws a texture using custom source and dest rectangles. 
         /// Built for speed. Can't be rotated neither zoomed.
         /// </summary>

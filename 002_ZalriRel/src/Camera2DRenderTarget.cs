@@ -16,9 +16,10 @@ namespace ZalriRel
 
         Camera2D _cam;
 
-        private Camera2DRenderTarget(Engine engine, Camera2D cam, Rectangle? rect)
+        public Camera2DRenderTarget(Engine engine, Camera2D cam, Rectangle? rect)
         {
             this.Engine = engine;
+            this._cam = cam;
             if (rect.HasValue)
                 this.Rectangle = rect.Value;
             else

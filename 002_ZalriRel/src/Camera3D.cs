@@ -286,16 +286,8 @@ namespace ZalriRel
                 Vector3 v = value - position;
                 v.Normalize();
 
-                rotationMatrix.Forward = v;
-                Vector3 up = Vector3.UnitY;
-                if ((view.Forward.Y == up.Y || view.Forward.Y == -up.Y))
-                {
-                    up = Vector3.UnitZ;
-                }
-
-                Matrix rot = this.Rotation;
-                rotationMatrix.Right = Vector3.Cross(rot.Forward, up);
-                rotationMatrix.Up = Vector3.Cross(Rotation.Right, view.Forward);
+                // Pitch and yaw that turn Rotation's forward onto the direction of the target.
+                angles = new Vector2((float)Math.Asin(v.Y), (float)Math.Atan2(-v.X, -v.Z));
             }           
         }
 
@@ -369,6 +361,7 @@ namespace ZalriRel
 
         protected override void Updater(GameTime gameTime)
         {
+            ProcessInput((float)gameTime.ElapsedGameTime.TotalMilliseconds / 20.0f);
             UpdateView();
 
             // Follow runs after UpdateView and replaces its view, so while following, the angles

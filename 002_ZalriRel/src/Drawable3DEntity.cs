@@ -68,6 +68,8 @@ namespace ZalriRel
 
 			// Estructures
 			this.Model = model;
+			this.p_orientation = Matrix.Identity;
+			this.p_scale = Vector3.One;
 		}
 
 		private string _filename;

@@ -19,7 +19,7 @@ namespace ZalriRel
       if (Guide.IsVisible)
         return;
 
-      Guide.BeginShowMessageBox(player, header, text, new string[] { "OK" }, 0, MessageBoxIcon.None, MessageBoxEnd, null);
+      Guide.BeginShowMessageBox(player, header, text, new string[] { "OK" }, 0, MessageBoxIcon.None, NotificationEnd, null);
     } 
 
     /// <summary>
@@ -54,6 +54,12 @@ namespace ZalriRel
       Guide.BeginShowMessageBox(title, text, buttons, focusButton, icon, MessageBoxEnd, null);
 
       return null;      
+    }
+
+    private static void NotificationEnd(IAsyncResult result)
+    {
+      // A notification has no answer to keep, so it must not complete the next message box.
+      Guide.EndShowMessageBox(result);
     }
 
     private static void MessageBoxEnd(IAsyncResult result)

@@ -39,8 +39,7 @@ namespace ZalriRel
             }
 
             /// <summary>
-            /// Each "key" node fills the pools for english, spanish, italian and french; German has
-            /// no branch here, so its pool stays empty and German lookups return the id.
+            /// Each "key" node fills the pools for english, spanish, italian, french and german.
             /// </summary>
             public void Load(XMLContainer locales)
             {
@@ -55,6 +54,7 @@ namespace ZalriRel
                     XMLContainerNode spanish_node = keynode.GetFirstChild("spanish");
                     XMLContainerNode italian_node = keynode.GetFirstChild("italian");
                     XMLContainerNode french_node = keynode.GetFirstChild("french");
+                    XMLContainerNode german_node = keynode.GetFirstChild("german");
                     if (english_node != null)
                         GetPool(Languages.English).Strings.Add(id, english_node.GetStringAttribute("value"));
                     if (spanish_node != null)
@@ -63,6 +63,8 @@ namespace ZalriRel
                         GetPool(Languages.Italian).Strings.Add(id, italian_node.GetStringAttribute("value"));
                     if (french_node != null)
                         GetPool(Languages.French).Strings.Add(id, french_node.GetStringAttribute("value"));
+                    if (german_node != null)
+                        GetPool(Languages.German).Strings.Add(id, german_node.GetStringAttribute("value"));
                 }
             }
 

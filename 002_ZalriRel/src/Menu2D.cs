@@ -382,6 +382,11 @@ namespace ZalriRel
                         DoAction();
                         _lastupdate = 100;
                     }
+                    else if (_items.ValueByIndex(_active) is MenuItem2DSelect)
+                    {
+                        ((MenuItem2DSelect)_items.ValueByIndex(_active)).Selected--;
+                        _lastupdate = 0;
+                    }
                 }
                 if (Controller.Right)
                 {
@@ -392,6 +397,11 @@ namespace ZalriRel
                             ((MenuItem2DMovableControl)_items.ValueByIndex(_active)).Value = 1;
                         ((MenuItem2DMovableControl)_items.ValueByIndex(_active)).Action();
                         _lastupdate = 100;
+                    }
+                    else if (_items.ValueByIndex(_active) is MenuItem2DSelect)
+                    {
+                        ((MenuItem2DSelect)_items.ValueByIndex(_active)).Selected++;
+                        _lastupdate = 0;
                     }
                 }
                 if ((Controller.Back && (Controller.PrevState == null || (Controller.PrevState != null && !Controller.PrevState.Back)))

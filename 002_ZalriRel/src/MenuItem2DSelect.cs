@@ -19,6 +19,8 @@ namespace ZalriRel
     public int Selected
     {
       get { return _selected; }
+      // Wraps around at both ends.
+      set { _selected = (value % _options.Length + _options.Length) % _options.Length; }
     }
 
     /// <summary>
@@ -39,25 +41,25 @@ namespace ZalriRel
       // Sums each option's width plus one space at the given scale.
       for (int i = 0; i < _options.Length; i++)
       {
-        totallength += _font.Length(_options[i], scale);
+        totallength += _font.Length(this.Engine.Locales.GetString(_options[i]), scale);
         totallength += _font.Length(" ", scale);
       }
 
-      int ys = (int)Location.Y - totallength / 2;
+      int xs = (int)Location.X - totallength / 2;
 
       for (int i = 0; i < _options.Length; i++)
       {
         // Only the selected index gets the ACTIVE sprite.
         if (i == _selected)
         {
-          SetCurrentSprite("ACTIVE");
+          _font.SetCurrentSprite("ACTIVE");
         }
         else
         {
-          SetCurrentSprite("INACTIVE");
+          _font.SetCurrentSprite("INACTIVE");
         }
-        _font.Write(cam, this.Engine.Locales.GetString(_options[i]) + " ", Location, TextAlign.Left, scale);
-        ys += _font.Length(" ", scale);
+        _font.Write(cam, this.Engine.Locales.GetString(_options[i]) + " ", new Vector2(xs, Location.Y), TextAlign.Left, scale);
+        xs += _font.Length(this.Engine.Locales.GetString(_options[i]), scale) + _font.Length(" ", scale);
       }
     }
   }

@@ -68,10 +68,9 @@ namespace ZalriRel
         /// <param name="time">Tiempo</param>
         public void ReplaceFinishPoint(Vector2 point, float time)
         {
-            // Count is read again after the X key is removed. Because the X key is already gone,
-            // Count - 1 then indexes the Y curve one position short of its last key.
-            _xpath.Keys.RemoveAt(Count - 1);
+            // The Y key is removed first, while Count still counts the X key.
             _ypath.Keys.RemoveAt(Count - 1);
+            _xpath.Keys.RemoveAt(Count - 1);
             AddControlPoint(point, time);
         }
 

@@ -28,14 +28,40 @@ namespace ZalriRel
             this._adjMatrix = null;
         }
 
+        /// <summary>
+        /// Links every pair of obstacle vertices that see each other: entry i * n + j holds the
+        /// segment from vertex i to vertex j, or null when an obstacle is in the way.
+        /// </summary>
         public void BuildAdjMatrix()
         {
-            
+            List<Vector2> nodes = Nodes();
+            this._adjMatrix = new PolyLine[nodes.Count * nodes.Count];
+            for (int i = 0; i < nodes.Count; i++)
+                for (int j = 0; j < nodes.Count; j++)
+                    if (i != j && !Blocked(new Line(nodes[i], nodes[j])))
+                        this._adjMatrix[i * nodes.Count + j] = new PolyLine(new Line(nodes[i], nodes[j]));
+        }
+
+        private List<Vector2> Nodes()
+        {
+            return this._obstacles.SelectMany(p => p.Points).Distinct().ToList();
         }
 
         /// <summary>
-        /// Returns the direct segment from a to b only when no obstacle crosses it; otherwise
-        /// returns null.
+        /// An obstacle blocks a segment when it crosses it anywhere but at the segment's own ends.
+        /// </summary>
+        private bool Blocked(Line l)
+        {
+            foreach (PolyLine p in this._obstacles)
+                foreach (Vector2 v in p.IntersectionPoints(l))
+                    if (Vector2.Distance(v, l.A) > 0.001f && Vector2.Distance(v, l.B) > 0.001f)
+                        return true;
+            return false;
+        }
+
+        /// <summary>
+        /// Returns the direct segment from a to b when no obstacle crosses it; otherwise the
+        /// shortest way round the obstacles' vertices, or null when there is none.
         /// </summary>
         public PolyLine Path(Vector2 a, Vector2 b)
         {
@@ -49,7 +75,54 @@ namespace ZalriRel
                     PolysIntersected.Add(p);
             if (PolysIntersected.Count == 0)
                 return new PolyLine(r);
-            else return null;
+            else return ShortestPath(a, b);
+        }
+
+        /// <summary>
+        /// Dijkstra over the obstacle vertices, with a as the first node and b as the last.
+        /// </summary>
+        private PolyLine ShortestPath(Vector2 a, Vector2 b)
+        {
+            List<Vector2> inner = Nodes();
+            List<Vector2> nodes = new List<Vector2>(inner);
+            nodes.Insert(0, a);
+            nodes.Add(b);
+            int n = nodes.Count, m = inner.Count;
+            double[] dist = Enumerable.Repeat(double.MaxValue, n).ToArray();
+            int[] prev = Enumerable.Repeat(-1, n).ToArray();
+            bool[] done = new bool[n];
+            dist[0] = 0;
+            for (int k = 0; k < n; k++)
+            {
+                int u = -1;
+                for (int i = 0; i < n; i++)
+                    if (!done[i] && dist[i] < double.MaxValue && (u < 0 || dist[i] < dist[u]))
+                        u = i;
+                if (u < 0 || u == n - 1)
+                    break;
+                done[u] = true;
+                for (int v = 1; v < n; v++)
+                {
+                    bool linked = (u == 0 || v == n - 1)
+                        ? !Blocked(new Line(nodes[u], nodes[v]))
+                        : this._adjMatrix[(u - 1) * m + (v - 1)] != null;
+                    double d = dist[u] + Vector2.Distance(nodes[u], nodes[v]);
+                    if (!done[v] && linked && d < dist[v])
+                    {
+                        dist[v] = d;
+                        prev[v] = u;
+                    }
+                }
+            }
+            if (prev[n - 1] < 0)
+                return null;
+            List<int> order = new List<int>();
+            for (int v = n - 1; v > 0; v = prev[v])
+                order.Insert(0, v);
+            PolyLine path = new PolyLine(new Line(a, nodes[order[0]]));
+            for (int i = 1; i < order.Count; i++)
+                path.AddEndPoint(nodes[order[i]]);
+            return path;
         }
     }
 }

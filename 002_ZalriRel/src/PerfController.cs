@@ -86,13 +86,10 @@ namespace ZalriRel
                 + "\n Custom 5: " + this.CustomString[4] + "\n";
                 
                 
-            SpriteBatch sp = new SpriteBatch(this.Engine.GraphicsDevice);
-            sp.Begin();
             // Same text drawn twice, offset by one pixel, giving a black shadow under the yellow
-            // text.
-            sp.DrawString(this.Font1, s, new Vector2(11, 6), Color.Black);
-            sp.DrawString(this.Font1, s, new Vector2(12, 7), Color.Yellow);
-            sp.End();
+            // text. It is queued on the camera's foreground, so it lands over what the camera draws.
+            cam.DrawString(this.Font1, s, new Vector2(11, 6), Color.Black);
+            cam.DrawString(this.Font1, s, new Vector2(12, 7), Color.Yellow);
         }
 
         public void StartTimeEvent(DateTime dateTime, PerfData data)
