@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -26,12 +27,17 @@ namespace PinkyVsBlocks.Tests
 
         public static T Start<T>(Func<T> create, int frames = 3) where T : Game
         {
+            // The engine allows one instance at a time; the previous test's game is disposed.
+            ZalriRel.Engine.Instance = null;
+            // Disposing a game shuts OpenAL down but leaves the sound system marked as started.
+            typeof(Microsoft.Xna.Framework.Audio.SoundEffect).GetField("_systemState", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
             T game = create();
             Frames(game, frames);
             return game;
         }
 
-        public static PinkyvsBlocks StartGame() { return Start(() => new PinkyvsBlocks()); }
+        /// <summary>Starts the game and waits until the language menu takes input.</summary>
+        public static PinkyvsBlocks StartGame() { return Start(() => new PinkyvsBlocks(), 20); }
 
         public static void Frames(Game game, int n)
         {
@@ -39,14 +45,69 @@ namespace PinkyVsBlocks.Tests
                 game.RunOneFrame();
         }
 
-        static List<Keys> Keys()
+        static List<Keys> KeyList()
         {
             return (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
         }
 
-        public static void Hold(params Keys[] keys) { foreach (Keys k in keys) if (!Keys().Contains(k)) Keys().Add(k); }
+        public static void Hold(params Keys[] keys) { foreach (Keys k in keys) if (!KeyList().Contains(k)) KeyList().Add(k); }
 
-        public static void Release() { Keys().Clear(); }
+        public static void Release() { KeyList().Clear(); }
+
+        /// <summary>Runs frames until the condition holds, at most the given number.</summary>
+        public static bool Until(Game game, Func<bool> condition, int max = 600)
+        {
+            for (int i = 0; i < max && !condition(); i++)
+                game.RunOneFrame();
+            return condition();
+        }
+
+        public static object Field(object target, string name)
+        {
+            return target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(target);
+        }
+
+        public static void SetField(object target, string name, object value)
+        {
+            target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).SetValue(target, value);
+        }
+
+        public static Boards Boards(PinkyvsBlocks game, string camera = "playeronegame")
+        {
+            return game.Cameras2D.ContainsKey(camera) ? game.Cameras2D[camera].ComponentsLayer3.OfType<Boards>().FirstOrDefault() : null;
+        }
+
+        public static Pinky Pinky(Boards boards) { return (Pinky)Field(boards, "_pinky"); }
+
+        /// <summary>
+        /// Starts a single-screen game of the given level text through the game's own loader, played
+        /// from the keyboard, and skips the start countdown.
+        /// </summary>
+        public static Boards PlayLevel(PinkyvsBlocks game, string level, DifficultyLevel difficulty = DifficultyLevel.Normal, bool skipCountdown = true)
+        {
+            File.WriteAllText("levels/test.txt", level);
+            game.ControlPinkyA = game.ControlBlocksA = (PlayerIndex)4;
+            MethodInfo loader = typeof(PinkyvsBlocks).GetMethod("PlayGameLoaderSingleScreen", BindingFlags.NonPublic | BindingFlags.Instance);
+            game.LoadNewContent(ZalriRel.Engine.LoadingScreenMode.Show, () => loader.Invoke(game, new object[] { "levels/test.txt", difficulty }), ZalriRel.EngineClearMode.FullClear);
+            Until(game, () => Boards(game) != null && Field(Boards(game), "_pinky") != null);
+            if (skipCountdown)
+                Press(game, Microsoft.Xna.Framework.Input.Keys.Space);
+            return Boards(game);
+        }
+
+        /// <summary>A 12 by 12 board, walls round it, the given rows replacing the empty ones.</summary>
+        public static string Board(string description, string pieces, int lines, int time, params (int row, string cells)[] rows)
+        {
+            string[] grid = Enumerable.Repeat("#          #", 11).Append("############").ToArray();
+            foreach (var r in rows)
+                grid[r.row] = r.cells;
+            return string.Join("\n", new[] { description, pieces, "12", "12", "800", lines.ToString(), time.ToString(), "0" }.Concat(grid));
+        }
+
+        public static string Level(params string[] boards)
+        {
+            return "0\n" + string.Join("\n", boards) + "\n+\n";
+        }
 
         /// <summary>Presses the keys for a few frames, releases them and lets the game settle.</summary>
         public static void Press(Game game, params Keys[] keys)
