@@ -83,10 +83,10 @@ namespace PinkyVsBlocks.Tests
         /// Starts a single-screen game of the given level text through the game's own loader, played
         /// from the keyboard, and skips the start countdown.
         /// </summary>
-        public static Boards PlayLevel(PinkyvsBlocks game, string level, DifficultyLevel difficulty = DifficultyLevel.Normal, bool skipCountdown = true)
+        public static Boards PlayLevel(PinkyvsBlocks game, string level, DifficultyLevel difficulty = DifficultyLevel.Normal, bool skipCountdown = true, PlayerIndex player = (PlayerIndex)4)
         {
             File.WriteAllText("levels/test.txt", level);
-            game.ControlPinkyA = game.ControlBlocksA = (PlayerIndex)4;
+            game.ControlPinkyA = game.ControlBlocksA = player;
             MethodInfo loader = typeof(PinkyvsBlocks).GetMethod("PlayGameLoaderSingleScreen", BindingFlags.NonPublic | BindingFlags.Instance);
             game.LoadNewContent(ZalriRel.Engine.LoadingScreenMode.Show, () => loader.Invoke(game, new object[] { "levels/test.txt", difficulty }), ZalriRel.EngineClearMode.FullClear);
             Until(game, () => Boards(game) != null && Field(Boards(game), "_pinky") != null);
