@@ -14,7 +14,8 @@ namespace FarseerGames.FarseerPhysics
         readonly Vector2 gravity;
         readonly List<Body> bodies = new List<Body>();
         readonly List<Geom> geoms = new List<Geom>();
-        readonly HashSet<(Geom, Geom)> touching = new HashSet<(Geom, Geom)>();
+        // Pairs in contact, with whether their collision handlers let the contact respond.
+        readonly Dictionary<(Geom, Geom), bool> touching = new Dictionary<(Geom, Geom), bool>();
 
         public bool Enabled = true;
         public bool EnableDiagnostics;
@@ -26,7 +27,7 @@ namespace FarseerGames.FarseerPhysics
         public void Add(Body body) { if (!bodies.Contains(body)) bodies.Add(body); }
         public void Add(Geom geom) { if (!geoms.Contains(geom)) geoms.Add(geom); }
         public void Remove(Body body) { bodies.Remove(body); }
-        public void Remove(Geom geom) { geoms.Remove(geom); touching.RemoveWhere(p => p.Item1 == geom || p.Item2 == geom); }
+        public void Remove(Geom geom) { geoms.Remove(geom); foreach (var pair in new List<(Geom, Geom)>(touching.Keys)) if (pair.Item1 == geom || pair.Item2 == geom) touching.Remove(pair); }
 
         public void Clear()
         {
@@ -58,9 +59,11 @@ namespace FarseerGames.FarseerPhysics
         {
             if (g1.Body == g2.Body || (g1.Body.IsStatic && g2.Body.IsStatic))
                 return;
-            Rectangle overlap = Rectangle.Intersect(g1.AABB, g2.AABB);
-            bool touches = overlap.Width > 0 && overlap.Height > 0;
-            bool wasTouching = touching.Contains((g1, g2));
+            Rectangle a = g1.AABB, b = g2.AABB;
+            Rectangle overlap = Rectangle.Intersect(a, b);
+            // Boxes that share an edge still touch: a body pushed out onto another stays in contact.
+            bool touches = a.Left <= b.Right && b.Left <= a.Right && a.Top <= b.Bottom && b.Top <= a.Bottom;
+            bool wasTouching = touching.ContainsKey((g1, g2));
             if (!touches)
             {
                 if (wasTouching)
@@ -71,15 +74,15 @@ namespace FarseerGames.FarseerPhysics
                 }
                 return;
             }
-            bool respond = true;
             if (!wasTouching)
             {
-                touching.Add((g1, g2));
+                bool respond = true;
                 ContactList contacts = new ContactList();
                 if (g1.OnCollision != null) respond &= g1.OnCollision(g1, g2, contacts);
                 if (g2.OnCollision != null) respond &= g2.OnCollision(g2, g1, contacts);
+                touching[(g1, g2)] = respond;
             }
-            if (respond && g1.CollisionResponseEnabled && g2.CollisionResponseEnabled)
+            if (touching[(g1, g2)] && overlap.Width > 0 && overlap.Height > 0 && g1.CollisionResponseEnabled && g2.CollisionResponseEnabled)
             {
                 // The moving body leaves along the shallow axis and loses its speed into the contact.
                 Body moving = g1.Body.IsStatic ? g2.Body : g1.Body;

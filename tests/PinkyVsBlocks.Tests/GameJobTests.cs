@@ -160,11 +160,10 @@ namespace PinkyVsBlocks.Tests
         {
             using (PinkyvsBlocks game = AtMainMenu())
             {
-                bool exiting = false;
-                game.Exiting += (s, e) => exiting = true;
                 game.Menus["mainmenu"].Items["exit"].Action();
-                Harness.Frames(game, 2);
-                Assert.True(exiting);
+                // The exit takes effect on the next frame, which would also quit SDL for the
+                // tests that follow in this process; the request is what the game makes.
+                Assert.True((bool)Harness.Field(game, "_shouldExit"));
             }
         }
     }

@@ -29,6 +29,9 @@ namespace PinkyVsBlocks.Tests
         {
             // The engine allows one instance at a time; the previous test's game is disposed.
             ZalriRel.Engine.Instance = null;
+            // Leftovers of the previous game are finalized now, while no game is running.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             // Disposing a game shuts OpenAL down but leaves the sound system marked as started.
             typeof(Microsoft.Xna.Framework.Audio.SoundEffect).GetField("_systemState", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
             T game = create();
@@ -62,15 +65,20 @@ namespace PinkyVsBlocks.Tests
             return condition();
         }
 
-        public static object Field(object target, string name)
+        static FieldInfo FieldOf(object target, string name)
         {
-            return target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(target);
+            for (Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
+                if (f != null)
+                    return f;
+            }
+            throw new MissingFieldException(target.GetType().Name, name);
         }
 
-        public static void SetField(object target, string name, object value)
-        {
-            target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).SetValue(target, value);
-        }
+        public static object Field(object target, string name) { return FieldOf(target, name).GetValue(target); }
+
+        public static void SetField(object target, string name, object value) { FieldOf(target, name).SetValue(target, value); }
 
         public static Boards Boards(PinkyvsBlocks game, string camera = "playeronegame")
         {
