@@ -103,6 +103,9 @@ namespace ZalriRel
 		#region Drawing
 		public override void Drawer(Camera3D camera)
 		{
+			// The entity's position and orientation follow its body, so a camera can follow it.
+			this.p_position = p_body.Position;
+			this.p_orientation = p_body.Orientation;
 			if (this.Model != null)
 			{
 				Matrix world;

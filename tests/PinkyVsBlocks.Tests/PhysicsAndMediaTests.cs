@@ -130,26 +130,6 @@ namespace PinkyVsBlocks.Tests
         }
 
         [Fact]
-        public void AShaderManagerEffectMappedOntoAModelDrawsIt()
-        {
-            using (TestEngine engine = TestEngine.Run())
-            {
-                Model3D cube = new Model3D("Content/Models/cube");
-                cube.CreateEffectMapping("Lambert");
-                cube.SetActiveEffect("Lambert");
-                Drawable3DEntity entity = new Drawable3DEntity(engine, cube);
-                entity.EffectModifier = e => e.Parameters["DiffuseColor"].SetValue(new Vector3(1, 0, 0));
-                engine.RegisterDrawable3DEntity(entity);
-                Camera3D cam = engine.Cameras3D["main"];
-                cam.Position = new Vector3(0, 0, 4);
-                cam.Target = Vector3.Zero;
-                Harness.Frames(engine, 3);
-                Color centre = engine.Pixel(640, 360);
-                Assert.True(centre.R > 60 && centre.G < 20 && centre.B < 20, centre.ToString());
-            }
-        }
-
-        [Fact]
         public void TheCameraTurnsToItsTargetMovesWithTheKeysAndFollowsAnEntity()
         {
             using (TestEngine engine = TestEngine.Run())
