@@ -30,6 +30,14 @@ namespace PinkyVsBlocks.Tests
             pads.Press(game, 0, Pads.Start);
         }
 
+        /// <summary>Two teams have joined: the dual-screen mode menu is ready for the first pad.</summary>
+        static void AtTheModeMenu(PinkyvsBlocks game, Pads pads)
+        {
+            JoinAndStart(game, pads, true);
+            Assert.True(Harness.Until(game, () => game.CurrentMenuName == "multimode", 60));
+            Harness.Frames(game, 20);
+        }
+
         [Fact]
         public void TwoPadsInOneTeamShareOneScreenAndEachDrivesItsPart()
         {
@@ -60,10 +68,8 @@ namespace PinkyVsBlocks.Tests
             using (PinkyvsBlocks game = AtTheLobby())
             using (Pads pads = new Pads(2))
             {
-                JoinAndStart(game, pads, true);
-                Assert.True(Harness.Until(game, () => game.CurrentMenuName == "multimode", 60));
+                AtTheModeMenu(game, pads);
                 Assert.True(game.ISDUALSCREEN);
-                Harness.Frames(game, 20);
                 pads.Press(game, 0, Pads.A);
                 Assert.True(Harness.Until(game, () => Harness.Boards(game, "playertwogame") != null, 60));
                 Assert.False(game.ISTIMEATTACKRUN);
@@ -78,9 +84,7 @@ namespace PinkyVsBlocks.Tests
             using (PinkyvsBlocks game = AtTheLobby())
             using (Pads pads = new Pads(2))
             {
-                JoinAndStart(game, pads, true);
-                Assert.True(Harness.Until(game, () => game.CurrentMenuName == "multimode", 60));
-                Harness.Frames(game, 20);
+                AtTheModeMenu(game, pads);
                 pads.Press(game, 0, Pads.Down);
                 pads.Press(game, 0, Pads.A);
                 Assert.True(Harness.Until(game, () => Harness.Boards(game, "playertwogame") != null, 60));
