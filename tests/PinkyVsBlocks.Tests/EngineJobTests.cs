@@ -72,6 +72,12 @@ namespace PinkyVsBlocks.Tests
             }
         }
 
+        static void GlideAt(TestEngine engine, Camera2D cam, double milliseconds)
+        {
+            Harness.SetField(cam, "_startfocustime", new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds - milliseconds);
+            Harness.Frame(engine);
+        }
+
         [Fact]
         public void ALerpFocusGlidesToItsTargetInTheGivenMilliseconds()
         {
@@ -79,10 +85,12 @@ namespace PinkyVsBlocks.Tests
             {
                 Camera2D cam = engine.Cameras2D["fullscreen"];
                 Vector2 start = cam.Focus;
-                cam.LookAt(start + new Vector2(200, 0), CameraFocusMode.Lerp, CameraZoomFX.None, 400);
-                Harness.Frames(engine, 8);
+                cam.LookAt(start + new Vector2(200, 0), CameraFocusMode.Lerp, CameraZoomFX.None, 400000);
+                // The glide runs on the wall clock: its start is set back so that the next frame
+                // falls at a known time of it, however long the machine takes.
+                GlideAt(engine, cam, 200000);
                 Assert.InRange(cam.Source.Center.X - start.X, 20, 190);
-                Harness.Frames(engine, 30);
+                GlideAt(engine, cam, 399000);
                 Assert.InRange(cam.Source.Center.X - start.X, 195, 205);
             }
         }

@@ -28,7 +28,7 @@ namespace PinkyVsBlocks.Tests
             Harness.Release();
             for (int i = 0; i < 90; i++)
             {
-                game.RunOneFrame();
+                Harness.Frame(game);
                 top = System.Math.Min(top, Y(pinky));
             }
             return ground - top;

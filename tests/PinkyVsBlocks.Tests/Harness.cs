@@ -45,7 +45,24 @@ namespace PinkyVsBlocks.Tests
         public static void Frames(Game game, int n)
         {
             for (int i = 0; i < n; i++)
-                game.RunOneFrame();
+                Frame(game);
+        }
+
+        /// <summary>
+        /// Runs exactly one update of TargetElapsedTime and one draw, however long the machine
+        /// takes: the game's clock is a stopwatch that never runs, and each frame is given one
+        /// step of time.
+        /// </summary>
+        public static void Frame(Game game)
+        {
+            if (!(bool)Field(game, "_initialized"))
+            {
+                typeof(Game).GetMethod("DoInitialize", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(game, null);
+                SetField(game, "_initialized", true);
+                SetField(game, "_gameTimer", new System.Diagnostics.Stopwatch());
+            }
+            SetField(game, "_accumulatedElapsedTime", game.TargetElapsedTime);
+            game.RunOneFrame();
         }
 
         static List<Keys> KeyList()
@@ -61,7 +78,7 @@ namespace PinkyVsBlocks.Tests
         public static bool Until(Game game, Func<bool> condition, int max = 600)
         {
             for (int i = 0; i < max && !condition(); i++)
-                game.RunOneFrame();
+                Frame(game);
             return condition();
         }
 
