@@ -48,15 +48,51 @@ namespace ZalriRel
         }
 
         /// <summary>
-        /// An obstacle blocks a segment when it crosses it anywhere but at the segment's own ends.
+        /// An obstacle blocks a segment when it crosses it anywhere but at the segment's own ends;
+        /// a closed one (its end on its start) also blocks a segment that runs inside it, between
+        /// its ends or the vertices it passes through.
         /// </summary>
         private bool Blocked(Line l)
         {
             foreach (PolyLine p in this._obstacles)
+            {
                 foreach (Vector2 v in p.IntersectionPoints(l))
                     if (Vector2.Distance(v, l.A) > 0.001f && Vector2.Distance(v, l.B) > 0.001f)
                         return true;
+                if (p.Start == p.End)
+                {
+                    List<Vector2> cuts = p.Points.Where(v => OnSegment(v, l)).Append(l.A).Append(l.B)
+                        .OrderBy(v => Vector2.Distance(l.A, v)).ToList();
+                    for (int i = 1; i < cuts.Count; i++)
+                        if (Inside(p, (cuts[i - 1] + cuts[i]) / 2))
+                            return true;
+                }
+            }
             return false;
+        }
+
+        private static bool OnSegment(Vector2 v, Line l)
+        {
+            Vector2 d = l.B - l.A;
+            float t = MathHelper.Clamp(Vector2.Dot(v - l.A, d) / d.LengthSquared(), 0, 1);
+            return Vector2.Distance(v, l.A + t * d) < 0.001f;
+        }
+
+        /// <summary>
+        /// Strictly inside a closed polyline: not on its outline, and an odd count of its sides
+        /// to the right of the point.
+        /// </summary>
+        private static bool Inside(PolyLine p, Vector2 v)
+        {
+            bool inside = false;
+            foreach (Line e in p.Lines)
+            {
+                if (OnSegment(v, e))
+                    return false;
+                if ((e.A.Y > v.Y) != (e.B.Y > v.Y) && v.X < e.A.X + (v.Y - e.A.Y) * (e.B.X - e.A.X) / (e.B.Y - e.A.Y))
+                    inside = !inside;
+            }
+            return inside;
         }
 
         /// <summary>

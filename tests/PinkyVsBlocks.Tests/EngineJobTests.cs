@@ -289,6 +289,24 @@ namespace PinkyVsBlocks.Tests
         }
 
         [Fact]
+        public void APathKeepsOutOfAClosedObstacle()
+        {
+            PathFinding finder = new PathFinding();
+            PolyLine square = new PolyLine(new Line(new Vector2(20, -2), new Vector2(24, -2)));
+            square.AddEndPoint(new Vector2(24, 2));
+            square.AddEndPoint(new Vector2(20, 2));
+            square.AddEndPoint(new Vector2(20, -2));
+            finder.AddObstacle(square);
+            finder.BuildAdjMatrix();
+            // Corner to corner across the inside is no way; round it, two sides' worth.
+            PolyLine path = finder.Path(new Vector2(18, -3), new Vector2(26, 3));
+            Assert.Equal(3, path.Points.Count);
+            Assert.Equal(Math.Sqrt(37) + Math.Sqrt(29), path.Length, 3);
+            Assert.Null(finder.Path(new Vector2(22, 0), new Vector2(30, 0)));
+            Assert.Equal(new[] { new Vector2(15, 0), new Vector2(20, -2), new Vector2(24, -2), new Vector2(30, 0) }, finder.Path(new Vector2(15, 0), new Vector2(30, 0)).Points);
+        }
+
+        [Fact]
         public void SegmentsIntersectOnlyWhereTheyCross()
         {
             Line a = new Line(new Vector2(0, 0), new Vector2(4, 4));
