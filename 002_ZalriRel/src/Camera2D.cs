@@ -173,6 +173,8 @@ namespace ZalriRel
 			set
 			{
 				_destinationRect = value;
+				// The viewport follows, so the whole view lands in the new rectangle, scaled.
+				_viewport.Bounds = value;
 
                 _scale = new Vector2(
 					(float)_destinationRect.Width / _sourceRect.Width,

@@ -15,6 +15,7 @@ namespace ZalriRel
         Rectangle _originaldestination;
 
         Camera2D _cam;
+        SpriteBatch _spritebatch;
 
         public Camera2DRenderTarget(Engine engine, Camera2D cam, Rectangle? rect)
         {
@@ -31,6 +32,7 @@ namespace ZalriRel
             // show.
             _target = new RenderTarget2D(this.Engine.GraphicsDevice, this.Rectangle.Width, this.Rectangle.Height, false, sf, DepthFormat.None);
             this._originaldestination = cam.Destination;
+            _spritebatch = new SpriteBatch(this.Engine.GraphicsDevice);
         }
 
         /// <summary>
@@ -49,8 +51,14 @@ namespace ZalriRel
             _cam.Destination = this._originaldestination;
         }
 
+        /// <summary>
+        /// Draws the offscreen image where the camera drew before StartRendering.
+        /// </summary>
         public void Draw()
         {
+            _spritebatch.Begin();
+            _spritebatch.Draw(this._target, this._originaldestination, Color.White);
+            _spritebatch.End();
         }
     }
 }

@@ -377,22 +377,30 @@ namespace PinkyVsBlocks.Tests
         }
 
         [Fact]
-        public void AnOffscreenCameraFillsItsTarget()
+        public void AnOffscreenCameraFillsItsTargetAndDrawsItBack()
         {
             using (TestEngine engine = TestEngine.Run())
             {
                 Camera2D cam = engine.Cameras2D["fullscreen"];
-                Camera2DRenderTarget offscreen = new Camera2DRenderTarget(engine, cam, new Rectangle(0, 0, 64, 64));
-                engine.RegisterDrawable2DEntity(new Painter(engine, engine.Flat(Color.Lime)), "fullscreen", 3);
+                Camera2DRenderTarget offscreen = new Camera2DRenderTarget(engine, cam, new Rectangle(0, 0, 640, 360));
+                engine.RegisterDrawable2DEntity(new Painter(engine, engine.Flat(Color.Red)), "fullscreen", 3);
+                engine.RegisterDrawable2DEntity(new Painter(engine, engine.Flat(Color.Lime, 128, 128)) { World = cam.Focus }, "fullscreen", 0);
                 cam.PrepareDraw();
                 offscreen.StartRendering();
                 cam.Render();
                 offscreen.StopRendering();
                 RenderTarget2D target = (RenderTarget2D)Harness.Field(offscreen, "_target");
-                Color[] data = new Color[64 * 64];
+                Color[] data = new Color[640 * 360];
                 target.GetData(data);
-                Assert.Equal(Color.Lime, data[32 * 64 + 32]);
+                // The whole view, halved: the world sprite in the middle, the background round it.
+                Assert.Equal(Color.Lime, data[180 * 640 + 320]);
+                Assert.Equal(Color.Lime, data[150 * 640 + 290]);
+                Assert.Equal(Color.Red, data[140 * 640 + 280]);
                 Assert.Equal(new Rectangle(0, 0, 1280, 720), cam.Destination);
+                engine.GraphicsDevice.Clear(Color.Black);
+                offscreen.Draw();
+                Assert.Equal(Color.Lime, engine.Pixel(640, 360));
+                Assert.Equal(Color.Red, engine.Pixel(10, 10));
             }
         }
 

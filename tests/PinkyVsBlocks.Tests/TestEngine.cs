@@ -34,13 +34,20 @@ namespace PinkyVsBlocks.Tests
         }
     }
 
-    /// <summary>Draws a texture over the whole camera every frame.</summary>
+    /// <summary>Draws a texture over the whole camera every frame, or centred on a world point.</summary>
     public class Painter : Drawable2DEntity
     {
         public Texture2D Texture;
+        public Vector2? World;
 
         public Painter(Engine engine, Texture2D texture) : base(engine) { Texture = texture; }
 
-        protected override void Drawer(Camera2D cam) { cam.DrawTexture(Texture); }
+        protected override void Drawer(Camera2D cam)
+        {
+            if (World.HasValue)
+                cam.DrawTexture(Texture, null, World.Value, 1f, CameraDrawMode.World);
+            else
+                cam.DrawTexture(Texture);
+        }
     }
 }
