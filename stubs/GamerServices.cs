@@ -91,11 +91,21 @@ namespace Microsoft.Xna.Framework.GamerServices
         /// <summary>True only while a stand-in dialog is being shown.</summary>
         public static bool IsVisible { get; private set; }
 
-        /// <summary>There is no marketplace here.</summary>
-        public static void ShowMarketplace(PlayerIndex player) { }
+        /// <summary>There is no marketplace here: the dialog is written to the console.</summary>
+        public static void ShowMarketplace(PlayerIndex player) { Show("Marketplace", "There is no marketplace here (" + player + ")."); }
 
-        /// <summary>There is no sign-in service here.</summary>
-        public static void ShowSignIn(int paneCount, bool onlineOnly) { }
+        /// <summary>There is no sign-in service here: the dialog is written to the console.</summary>
+        public static void ShowSignIn(int paneCount, bool onlineOnly)
+        {
+            Show("Sign in", "There is no sign-in service here (" + paneCount + " pane" + (onlineOnly ? ", online accounts only" : "") + ").");
+        }
+
+        static void Show(string title, string text)
+        {
+            IsVisible = true;
+            Console.WriteLine("[" + title + "] " + text);
+            IsVisible = false;
+        }
 
         public static IAsyncResult BeginShowMessageBox(PlayerIndex player, string title, string text, IEnumerable<string> buttons, int focusButton, MessageBoxIcon icon, AsyncCallback callback, object state)
         {
@@ -105,9 +115,7 @@ namespace Microsoft.Xna.Framework.GamerServices
         /// <summary>Writes the dialog to the console and completes with the focus button.</summary>
         public static IAsyncResult BeginShowMessageBox(string title, string text, IEnumerable<string> buttons, int focusButton, MessageBoxIcon icon, AsyncCallback callback, object state)
         {
-            IsVisible = true;
-            Console.WriteLine("[" + title + "] " + text + " (" + string.Join(" | ", buttons) + ")");
-            IsVisible = false;
+            Show(title, text + " (" + string.Join(" | ", buttons) + ")");
             return Complete(new GuideResult(state, (int?)focusButton), callback);
         }
 

@@ -40,8 +40,14 @@ namespace PinkyVsBlocks.Tests
             {
                 Assert.True(game.TRIALMODE);
                 Assert.True(game.Menus["mainmenu"].Items.ContainsKey("buy"));
-                // There is no marketplace here: buying leaves the game in trial mode.
-                game.Menus["mainmenu"].Items["buy"].Action();
+                // Nobody can buy here: buying opens the sign-in, written to the console, and
+                // leaves the game in trial mode.
+                System.IO.TextWriter console = Console.Out;
+                System.IO.StringWriter dialog = new System.IO.StringWriter();
+                Console.SetOut(dialog);
+                try { game.Menus["mainmenu"].Items["buy"].Action(); }
+                finally { Console.SetOut(console); }
+                Assert.StartsWith("[Sign in]", dialog.ToString());
                 Harness.Frames(game, 2);
                 Assert.True(Guide.IsTrialMode);
             }
