@@ -44,6 +44,22 @@ namespace PinkyVsBlocks.Tests
         }
 
         [Fact]
+        public void TheNameTheGameWritesFitsLeftOfTheScoresColumnInEveryLanguage()
+        {
+            using (PinkyvsBlocks game = Harness.StartGame())
+            {
+                TextureFont font = new TextureFont(game, @"Ents/abcd.xml");
+                font.LoadContent();
+                // Scores.cs writes the name right-aligned at x = 200, at scale 0.5.
+                foreach (Languages language in new[] { Languages.English, Languages.Spanish, Languages.Italian })
+                {
+                    game.Locales.Default = language;
+                    Assert.InRange(font.Length(game.Locales.GetString("ANONYMOUS"), 0.5f), 1, 200);
+                }
+            }
+        }
+
+        [Fact]
         public void TheExampleShowsABoxAndASphereComingToRestUnderAFollowingCamera()
         {
             using (FallingScene scene = Harness.Start(() => new FallingScene(), 3))

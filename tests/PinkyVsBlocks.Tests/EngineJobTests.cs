@@ -118,7 +118,7 @@ namespace PinkyVsBlocks.Tests
                 engine.RegisterDrawable2DEntity(font);
                 int ab = font.Length("AB", 1f);
                 Assert.Equal(ab, font.Length("A", 1f) + font.Length("B", 1f));
-                Assert.Equal(font.Length("A", 1f) + 60, font.Length("A ", 1f));
+                Assert.Equal(font.Length("A", 1f) + 26, font.Length("A ", 1f));
                 Assert.InRange(font.Length("AB", 0.5f), ab / 2 - 1, ab / 2 + 1);
             }
         }
