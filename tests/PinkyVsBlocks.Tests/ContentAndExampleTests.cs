@@ -11,6 +11,13 @@ namespace PinkyVsBlocks.Tests
     /// <summary>The shipped data files through the engine's and the game's loaders, and the engine's example.</summary>
     public class ContentAndExampleTests
     {
+        /// <summary>A cell Pinky can stand in: what Pinky.SkipCollisions neither stops nor kills him in.</summary>
+        static bool Free(Board board, int x, int y)
+        {
+            int cell = board.Data[x, y];
+            return !(cell > 0 && cell < 9) && cell != 10 && cell != 100 && cell != 200;
+        }
+
         [Fact]
         public void EveryShippedEntityMenuAndLevelLoads()
         {
@@ -33,6 +40,13 @@ namespace PinkyVsBlocks.Tests
                 {
                     boards.LoadLevel(level);
                     Assert.True(boards.BoardsList.Count >= 2, level);
+                    // Pinky walks in at the incoming cell and must move on from it: right, or up to
+                    // a free cell with no wall over him.
+                    foreach (Board board in boards.BoardsList.Skip(1))
+                    {
+                        int row = board.IncomingPass.Y;
+                        Assert.True(row > 0 && row < board.Height - 1 && (Free(board, 1, row) || Free(board, 0, row - 1) && Free(board, 1, row - 1)), level + ", board " + board.ID);
+                    }
                     Board last = boards.BoardsList.Last();
                     Assert.Equal(0, last.LinesToOpen);
                     if (level.Contains("multi"))
