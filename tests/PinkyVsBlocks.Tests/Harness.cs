@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -60,6 +61,9 @@ namespace PinkyVsBlocks.Tests
                 typeof(Game).GetMethod("DoInitialize", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(game, null);
                 SetField(game, "_initialized", true);
                 SetField(game, "_gameTimer", new System.Diagnostics.Stopwatch());
+                // Only MonoGame's run loop deletes a disposed device's GL context, and with it the
+                // textures it holds; frame by frame, the harness does it as the device is disposed.
+                game.GraphicsDevice.Disposing += (s, e) => typeof(GraphicsDevice).GetMethod("DisposeContexts", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
             }
             SetField(game, "_accumulatedElapsedTime", game.TargetElapsedTime);
             game.RunOneFrame();
