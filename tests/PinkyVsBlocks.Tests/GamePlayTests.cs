@@ -148,7 +148,8 @@ namespace PinkyVsBlocks.Tests
                 Assert.True(Harness.Until(game, () => boards.CurrentPiece != first, 300));
                 Harness.Release();
                 int[,] data = boards.CurrentBoard.Data;
-                Assert.Contains(Enumerable.Range(1, 10).SelectMany(x => Enumerable.Range(1, 10).Select(y => data[x, y])), v => v == 2);
+                // Blue (2), yellow (3) or both (4): an all-green piece writes only 4.
+                Assert.Contains(Enumerable.Range(1, 10).SelectMany(x => Enumerable.Range(1, 10).Select(y => data[x, y])), v => v >= 2 && v <= 4);
             }
         }
 
