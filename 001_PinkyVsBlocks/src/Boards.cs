@@ -407,7 +407,7 @@ namespace PinkyVsBlocks
 
         public void LoadLevel(string filename)
         {
-            StreamReader sreader = new StreamReader(filename);
+            using StreamReader sreader = new StreamReader(filename);
 
             _boards = new List<Board>();
             int basex = 0;
@@ -891,7 +891,7 @@ namespace PinkyVsBlocks
             if (board.IsTimeAttack)
             {
                 TimeSpan timespan = new TimeSpan(0, 0, 0, 0, (int)_timelimit);
-                DateTime blah = new DateTime(timespan.Ticks);
+                DateTime blah = new DateTime(Math.Max(0, timespan.Ticks));
                 
                 tfont.SetCurrentSprite("YELLOW");
                 float scale = .5f;
@@ -2011,10 +2011,9 @@ namespace PinkyVsBlocks
                             _pinky.SetCurrentSprite(@"STANDING", SpriteEffects.None);
                         }
                     }
-                    // A jump needs CanJump and an upward or downward speed below 10. Math.Abs(10)
-                    // is simply 10. Vertical velocity is zeroed first so that every jump gets the
-                    // same lift.
-                    if (controllerpinky.LeftShoulder && _pinky.CanJump && _pinky.PBody.LinearVelocity.Y < Math.Abs(10))
+                    // A jump needs CanJump and an upward or downward speed below 10. Vertical
+                    // velocity is zeroed first so that every jump gets the same lift.
+                    if (controllerpinky.LeftShoulder && _pinky.CanJump && Math.Abs(_pinky.PBody.LinearVelocity.Y) < 10)
                     {
                         _pinky.PBody.ClearForce();
                         _pinky.PBody.LinearVelocity.Y = 0;
@@ -2024,7 +2023,7 @@ namespace PinkyVsBlocks
                     }
                     // The super jump uses a larger force and also starts its cooldown through
                     // DoSuperJump.
-                    if (controllerpinky.RightShoulder && _pinky.CanJump && _pinky.SuperJumpCD <= 0 && _pinky.PBody.LinearVelocity.Y < Math.Abs(10))
+                    if (controllerpinky.RightShoulder && _pinky.CanJump && _pinky.SuperJumpCD <= 0 && Math.Abs(_pinky.PBody.LinearVelocity.Y) < 10)
                     {
                         _pinky.PBody.ClearForce();
                         _pinky.PBody.LinearVelocity.Y = 0;

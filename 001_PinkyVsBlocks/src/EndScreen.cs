@@ -6,6 +6,8 @@ namespace PinkyVsBlocks
 	public class EndScreen : Drawable2DEntity
 	{
 		private PinkyvsBlocks _game;
+		// Starts held, so a button still down from the previous screen must be let go first.
+		private bool _anybuttonheld = true;
 
 		public EndScreen (PinkyvsBlocks game):base(game,"Ents/end.xml")
 		{
@@ -16,12 +18,13 @@ namespace PinkyVsBlocks
 		{
 			GameController gpad = GameControls.GetAny360PadState();
 
-			// Any button press, even one held since the previous screen, reloads the main menu.
-			if(gpad.AnyButton)
+			// A new press of any button reloads the main menu.
+			if(gpad.AnyButton && !_anybuttonheld)
 			{
 				_game.LoadNewContent(Engine.LoadingScreenMode.Reload,_game.MainMenuLoader
 					,EngineClearMode.Slow);
 			}
+			_anybuttonheld = gpad.AnyButton;
 		}
 	}
 }

@@ -319,7 +319,9 @@ namespace PinkyVsBlocks
 
                 // Subscribing here means a gamer signing in or out on the owning controller clears
                 // the cached save check, so the continue option is re-evaluated for the new
-                // gamertag.
+                // gamertag. The handler is taken off first, so choosing single play again
+                // leaves one subscription.
+                owner.OwnerChanged -= changeOwnerHandler;
                 owner.OwnerChanged += changeOwnerHandler;
 
                 _existsavegamechecked = false;

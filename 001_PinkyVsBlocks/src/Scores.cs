@@ -304,9 +304,9 @@ namespace PinkyVsBlocks {
             dt2 = dt2.AddMinutes(Convert.ToInt32(parts[1]));
             dt2 = dt2.AddSeconds(Convert.ToInt32(parts[2]));
             if (dt1 < dt2)
-                return 1;
-            if (dt2 < dt1)
                 return -1;
+            if (dt2 < dt1)
+                return 1;
             return 0;
         }
         /// <summary>

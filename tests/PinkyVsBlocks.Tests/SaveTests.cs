@@ -28,6 +28,7 @@ namespace PinkyVsBlocks.Tests
         {
             Guide.SimulateTrialMode = true;
             Gamer.SignedInGamers.SignIn(PlayerIndex.One, null);
+            Gamer.SignedInGamers.SignIn(PlayerIndex.Two, null);
         }
 
         /// <summary>Plays into the fifth board, where the checkpoint is saved.</summary>
@@ -43,11 +44,12 @@ namespace PinkyVsBlocks.Tests
             return boards;
         }
 
-        static PinkyvsBlocks ChooseSingle()
+        static PinkyvsBlocks ChooseSingle(PlayerIndex owner = PlayerIndex.One)
         {
             PinkyvsBlocks game = Harness.StartGame();
             Harness.Press(game, Keys.Space);
-            game.Menus["menuplay"].ActionOwner = PlayerIndex.One;
+            game.ShowMenu("menuplay");
+            game.Menus["menuplay"].ActionOwner = owner;
             game.Menus["menuplay"].Items["single"].Action();
             Harness.Frames(game, 3);
             return game;
@@ -64,7 +66,9 @@ namespace PinkyVsBlocks.Tests
                 Assert.True(File.Exists(Path.Combine(Container, "Ann_single.sav")));
                 Assert.True(File.Exists(Path.Combine(Container, "Ann_savedboards.sav")));
             }
-            using (PinkyvsBlocks game = ChooseSingle())
+            // Ann continues from the second pad, which then plays the game.
+            Gamer.SignedInGamers.SignIn(PlayerIndex.Two, "Ann");
+            using (PinkyvsBlocks game = ChooseSingle(PlayerIndex.Two))
             {
                 Assert.Equal("singlecontinueornew", game.CurrentMenuName);
                 Assert.True(game.Menus["singlecontinueornew"].Items["continue"].IsEnabled);
@@ -74,6 +78,8 @@ namespace PinkyVsBlocks.Tests
                 Assert.Equal(4, boards.CurrentBoard.ID);
                 Assert.Equal(DifficultyLevel.Hard, boards.Difficulty);
                 Assert.Equal(4, Harness.Field(boards, "_pinkylives"));
+                Assert.Equal(PlayerIndex.Two, game.ControlPinkyA);
+                Assert.Equal(PlayerIndex.Two, game.ControlBlocksA);
             }
         }
 
@@ -115,6 +121,11 @@ namespace PinkyVsBlocks.Tests
                 Harness.Press(game, Keys.Space);
                 game.Scores.AddSingle("Zed", 9, DifficultyLevel.Normal, "hash-9");
                 Assert.Contains("<Gametag>Zed</Gametag>", File.ReadAllText(Path.Combine(Container, "scoress.xml")));
+                // A real time-attack time sorts above the placeholder times.
+                HighScores scores = (HighScores)Harness.Field(game.Scores, "_scores");
+                scores.MultiTA.Add(new MultiTAData { Gametag1 = "Ann", Gametag2 = "Bo", Time = "0:01:30" });
+                game.Scores.SortAndCull();
+                Assert.Equal("0:01:30", scores.MultiTA[0].Time);
                 game.Menus["mainmenu"].Items["scores"].Action();
                 Harness.Frames(game, 20);
                 Assert.Equal(1, game.Scores.Page);
