@@ -420,6 +420,8 @@ namespace ZalriRel
 
 		protected override void ContentLoader()
 		{
+			if (_spritebatch != null)
+				_spritebatch.Dispose();
 			_spritebatch = new SpriteBatch(this.Engine.GraphicsDevice);
             PostEffects.LoadContent();
 		}
@@ -437,7 +439,8 @@ namespace ZalriRel
                 throw new InvalidOperationException("Translate rectangles is not applicable on rotated camera.");
             }
 
-			Vector2 zoom = Zoom;
+			// The stretch to the destination applies too, as in the draw matrix.
+			Vector2 zoom = Zoom * _scale;
 			return new Rectangle(
 				(int)Math.Ceiling((worldrect.X - _sourceRect.X) * zoom.X),
 				(int)Math.Ceiling((worldrect.Y - _sourceRect.Y) * zoom.Y),
@@ -452,8 +455,8 @@ namespace ZalriRel
         /// <returns>Screen-space point translated</returns>
         public Vector2 TranslateWorldPointToScreen(Vector2 worldpoint)
         {
-            Vector2 screenspace = new Vector2((worldpoint.X - _sourceRect.X) * Zoom.X,
-                                              (worldpoint.Y - _sourceRect.Y) * Zoom.Y);
+            Vector2 screenspace = new Vector2((worldpoint.X - _sourceRect.X) * Zoom.X * _scale.X,
+                                              (worldpoint.Y - _sourceRect.Y) * Zoom.Y * _scale.Y);
 
             if (_rotation != 0)
             {
@@ -479,8 +482,8 @@ namespace ZalriRel
         {
             // Undoes the zoom first, then rotates back by -_rotation about the world focus, the
             // reverse of TranslateWorldPointToScreen.
-            Vector2 temp = new Vector2(_sourceRect.X + (screenpoint.X / Zoom.X),
-                                       _sourceRect.Y + (screenpoint.Y / Zoom.Y));
+            Vector2 temp = new Vector2(_sourceRect.X + (screenpoint.X / (Zoom.X * _scale.X)),
+                                       _sourceRect.Y + (screenpoint.Y / (Zoom.Y * _scale.Y)));
 
             if (_rotation != 0)
             {
@@ -531,14 +534,14 @@ namespace ZalriRel
 			CameraZoomFX zoomfx,
 			float param)
 		{
-			// Current time in milliseconds
+			// Current time in milliseconds; a path starts at the time it is made
 			TimeSpan timer = new TimeSpan(DateTime.Now.Ticks);
-			_startfocustime = timer.TotalMilliseconds;
 
 			switch (focusmode)
 			{
 				case CameraFocusMode.Inmediate:
 					Focus = newfocus;
+					_focuspath = null;
 					break;
 
 				case CameraFocusMode.ProgressiveConstantSpeed:
@@ -553,6 +556,7 @@ namespace ZalriRel
 						float rtime = dist / param;
 
 						_focuspath = new Path2D();
+						_startfocustime = timer.TotalMilliseconds;
 						_focuspath.AddControlPoint(Focus, 0);
 						_focuspath.AddControlPoint(newfocus, rtime);
 
@@ -569,6 +573,7 @@ namespace ZalriRel
 					if (_focuspath == null || newfocus != _focuspath.GetFinishPoint())
 					{
 						_focuspath = new Path2D();
+						_startfocustime = timer.TotalMilliseconds;
 						_focuspath.AddControlPoint(Focus, 0);
 						_focuspath.AddControlPoint(newfocus, param);
 
@@ -735,7 +740,7 @@ namespace ZalriRel
                 
                 if (coordmode == CameraDrawMode.World &&
                     SimpleCollisionHelper.RectangleCircleCollision(new Rectangle(0, 0, this.Width, this.Height),
-					                                               new Circle(screencoords, src.Scale(scale * Zoom).GetBoundingCircleRadius())) == false)
+					                                               new Circle(screencoords, src.Scale(scale * Zoom * _scale).GetBoundingCircleRadius())) == false)
                 {
                     return;
                 }
@@ -983,15 +988,15 @@ namespace ZalriRel
 					}
 					else
 					{
-						czoom = Zoom;
+						czoom = Zoom * _scale;
 					}
 					
-					// The source is rebuilt around the evaluated focus. Here zoom multiplies the
-					// destination size, the inverse of the Zoom setter's division.
-					_sourceRect = new Rectangle((int)(cfocus.X - Destination.Width * czoom.X / 2),
-					                            (int)(cfocus.Y - Destination.Height * czoom.Y / 2),
-					                            (int)(Destination.Width * czoom.X),
-					                            (int)(Destination.Height * czoom.Y));
+					// The source is rebuilt around the evaluated focus. Here zoom divides the
+					// destination size, as the Zoom setter does.
+					_sourceRect = new Rectangle((int)(cfocus.X - Destination.Width / czoom.X / 2),
+					                            (int)(cfocus.Y - Destination.Height / czoom.Y / 2),
+					                            (int)(Destination.Width / czoom.X),
+					                            (int)(Destination.Height / czoom.Y));
 				}
 			}
 		}

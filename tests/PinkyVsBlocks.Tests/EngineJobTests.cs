@@ -90,8 +90,33 @@ namespace PinkyVsBlocks.Tests
                 // falls at a known time of it, however long the machine takes.
                 GlideAt(engine, cam, 200000);
                 Assert.InRange(cam.Source.Center.X - start.X, 20, 190);
+                // Asking again for the same target goes on with the running glide.
+                cam.LookAt(start + new Vector2(200, 0), CameraFocusMode.Lerp, CameraZoomFX.None, 400000);
+                Harness.Frame(engine);
+                Assert.InRange(cam.Source.Center.X - start.X, 20, 190);
                 GlideAt(engine, cam, 399000);
                 Assert.InRange(cam.Source.Center.X - start.X, 195, 205);
+                // An immediate look ends a running glide.
+                cam.LookAt(start, CameraFocusMode.Lerp, CameraZoomFX.None, 400000);
+                cam.LookAt(start + new Vector2(500, 0), CameraFocusMode.Inmediate, CameraZoomFX.None, 0);
+                Harness.Frame(engine);
+                Assert.Equal(start.X + 500, cam.Focus.X, 1f);
+            }
+        }
+
+        [Fact]
+        public void AStretchedCameraKeepsItsViewAndTranslatesThroughTheStretch()
+        {
+            using (TestEngine engine = TestEngine.Run())
+            {
+                Camera2D cam = new Camera2D(engine, "half", new Rectangle(0, 0, 640, 360), new Rectangle(0, 0, 1280, 720));
+                engine.AddCamera2D("half", cam, 7);
+                Assert.Equal(new Vector2(320, 180), cam.TranslateWorldPointToScreen(new Vector2(640, 360)));
+                Assert.Equal(new Vector2(640, 360), cam.TranslateScreenPointToWorld(new Point(320, 180)));
+                Assert.Equal(new Rectangle(50, 50, 100, 100), cam.TranslateWorldRectToScreen(new Rectangle(100, 100, 200, 200)));
+                cam.LookAt(cam.Focus + new Vector2(200, 0), CameraFocusMode.Lerp, CameraZoomFX.None, 400000);
+                GlideAt(engine, cam, 200000);
+                Assert.Equal(new Point(1280, 720), cam.Source.Size);
             }
         }
 
