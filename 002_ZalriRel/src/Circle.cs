@@ -44,7 +44,9 @@ namespace ZalriRel
         /// override operator equals
         public static bool operator ==(Circle c1, Circle c2)
         {
-            // Exact float comparison of all three fields.
+            // Exact float comparison of all three fields; null equals only null.
+            if ((object)c1 == null || (object)c2 == null)
+                return (object)c1 == (object)c2;
             return (c1.X == c2.X && c1.Y == c2.Y && c1.Radius == c2.Radius);
         }
 
@@ -55,7 +57,7 @@ namespace ZalriRel
 
         public override bool Equals(object obj)
         {
-            return (this == (Circle)obj);
+            return (this == (obj as Circle));
         }
     }
 }

@@ -59,6 +59,8 @@ namespace ZalriRel
             DefaultSpriteKey = "DEFAULT";
             DefaultEffects = 0; // SpriteEffects.None
             Rotation = 0f;
+            // Full size unless a config element in the data file says otherwise.
+            Scale = 1f;
 
             _filename = filename;
         }
@@ -171,13 +173,15 @@ namespace ZalriRel
         protected override void Updater(GameTime gameTime)
         {
             // Only the current sprite and Repeat-mode sprites advance; other sprites hold their
-            // frame.
+            // frame. A sprite under several keys advances once.
+            List<Sprite> updated = new List<Sprite>();
             foreach (KeyValuePair<string, Sprite> kvp in Sprites)
             {
-                if ((kvp.Value == this.CurrentSprite)
-                    || (kvp.Value.Mode == SpriteMode.Repeat))
+                if (((kvp.Value == this.CurrentSprite)
+                    || (kvp.Value.Mode == SpriteMode.Repeat)) && !updated.Contains(kvp.Value))
                 {
                     kvp.Value.Update(gameTime);
+                    updated.Add(kvp.Value);
                 }
             }
 

@@ -168,9 +168,11 @@ namespace ZalriRel
                 if(this.FrameTime > 0)
                 {
                     this.Frame = InitFrame + (int)(this._timestamp / this.FrameTime);
-                    // Past the last rectangle both Repeat and Once jump back to frame 0 and
-                    // restart timing, ignoring InitFrame on the wrap.
-                    if (this.Frame >= _rects.Length)
+                    // Past the last rectangle Repeat jumps back to frame 0 and restarts timing,
+                    // ignoring InitFrame on the wrap, while Once stays on its last rectangle.
+                    if (this.Frame >= _rects.Length && Mode == SpriteMode.Once)
+                        this.Frame = _rects.Length - 1;
+                    else if (this.Frame >= _rects.Length)
                     {
                         this.Frame = 0;
                         this._timestamp = 0;

@@ -135,6 +135,25 @@ namespace PinkyVsBlocks.Tests
         }
 
         [Fact]
+        public void ASpriteUnderAnAliasPlaysOnceAtItsOwnSpeed()
+        {
+            using (TestEngine engine = TestEngine.Run())
+            {
+                string frames = string.Concat(new[] { 0, 20, 40 }.Select(x => "<rectangle x=\"" + x + "\" y=\"0\" width=\"20\" height=\"24\"/>"));
+                File.WriteAllText("Ents/once.xml", "<entity><drawable2ddata><source file=\"Content/Textures/pinky\"><sprite name=\"DEFAULT\" mode=\"once\" speed=\"3000\"><alias name=\"WAVE\"/>" + frames + "</sprite></source></drawable2ddata></entity>");
+                Drawable2DEntity wave = new Drawable2DEntity(engine, "Ents/once.xml");
+                engine.RegisterDrawable2DEntity(wave);
+                // Without a config element the entity keeps its full size.
+                Assert.Equal(20, wave.Width);
+                // One second a frame, the last one kept.
+                Harness.Frames(engine, 70);
+                Assert.Equal(1, wave.CurrentSprite.Frame);
+                Harness.Frames(engine, 150);
+                Assert.Equal(2, wave.CurrentSprite.Frame);
+            }
+        }
+
+        [Fact]
         public void TheTextureFontMeasuresAndFitsText()
         {
             using (TestEngine engine = TestEngine.Run())
@@ -363,6 +382,10 @@ namespace PinkyVsBlocks.Tests
             Assert.Equal(2, points.Length);
             Assert.Contains(new Vector2(2, 0), points);
             Assert.Contains(new Vector2(-2, 0), points);
+            // A circle equals one of the same centre and radius, and nothing else.
+            Circle circle = new Circle(Vector2.Zero, 2);
+            Assert.True(circle == new Circle(Vector2.Zero, 2) && circle != null && !(null == circle));
+            Assert.False(circle.Equals(null) || circle.Equals("circle"));
         }
 
         [Fact]
