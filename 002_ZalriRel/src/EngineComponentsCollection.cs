@@ -39,10 +39,13 @@ namespace ZalriRel
         public void Add(EngineComponent component)
         {
             // This prevents duplicates among both pending and active components. A component that
-            // is pending removal can still be added again.
+            // is pending removal can still be added again: the removal is dropped.
             if (component != null)
+            {
+                while (_removes.Remove(component)) { }
                 if (!_adds.Contains(component) && !_safedlist.Contains(component))
                     _adds.Add(component);
+            }
         }
 
         /// <summary>
@@ -62,8 +65,9 @@ namespace ZalriRel
         /// </summary>
         public void Clear()
         {
-            // _removes is not cleared here, so pending removals still apply on the next Update.
+            // Pending removals are dropped too, so they cannot remove a component added again.
             _adds.Clear();
+            _removes.Clear();
             _safedlist.Clear();
         }
 
@@ -74,18 +78,20 @@ namespace ZalriRel
         public void Update(GameTime gameTime)
         {
             // The loop runs over a copy of the list. If a component throws
-            // InvalidOperationException, the rest of that frame's updates are skipped silently.
+            // InvalidOperationException, its update ends there and the others still update.
             Collection<EngineComponent> list = new Collection<EngineComponent>();
-            try
-            {
-                foreach (EngineComponent comp in _safedlist)
-                    list.Add(comp);
+            foreach (EngineComponent comp in _safedlist)
+                list.Add(comp);
 
-                foreach (EngineComponent comp in list)
+            foreach (EngineComponent comp in list)
+            {
+                try
+                {
                     comp.Update(gameTime);
+                }
+                catch (InvalidOperationException)
+                { }
             }
-            catch (InvalidOperationException)
-            { }
 
             // Changes are applied after the update pass, so a component added this frame first
             // updates on the next frame.

@@ -65,9 +65,9 @@ namespace ZalriRel
 
         public void Write(Camera2D cam, string text, Vector2 pos, TextAlign align, int width)
         {
-            // Measured at scale 1, so an empty text or one of zero-width glyphs gives a zero
-            // divisor and an infinite scale.
-            float diff = Length(text, 1.0f);
+            // Measured at scale 1 in capitals, as it is drawn, so an empty text or one of
+            // zero-width glyphs gives a zero divisor and an infinite scale.
+            float diff = Length(text.ToUpper(), 1.0f);
             // Example: text 200 px wide at scale 1 with width 100 gives scale 0.5.
             float escala = width / diff;
             Write(cam, text, pos, align, escala);

@@ -213,9 +213,12 @@ namespace ZalriRel
         else if (this.StickLeft.X > SticksAxisThreshold) this.Right = true;
      }
 
+     // A state handed to CopyState, copied by Update once PrevState is saved.
+     private GameController _copiedstate;
+
      public void CopyState(GameController state, GameTime gameTime)
      {
-        this.CopyButtonState(state);
+        _copiedstate = state;
         this.Update(gameTime);
      }
 
@@ -258,6 +261,11 @@ namespace ZalriRel
         {
            if (ANYCONTROLLER) CopyButtonState(GameControls.GetAny360PadState());
            else CopyButtonState(GameControls.Get360PadState(Owner));
+        }
+        else if (_copiedstate != null)
+        {
+           CopyButtonState(_copiedstate);
+           _copiedstate = null;
         }
         // Refreshed even for orphans, using whatever Owner holds.
         SignedGamer = Owner.GetSignedInGamer();

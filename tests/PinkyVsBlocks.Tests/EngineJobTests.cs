@@ -63,6 +63,21 @@ namespace PinkyVsBlocks.Tests
         }
 
         [Fact]
+        public void AComponentRemovedAndAddedAgainInOneFrameStays()
+        {
+            using (TestEngine engine = TestEngine.Run())
+            {
+                Painter painter = new Painter(engine, engine.Flat(Color.Red));
+                engine.EngineComponents.Add(painter);
+                Harness.Frame(engine);
+                engine.EngineComponents.Remove(painter);
+                engine.EngineComponents.Add(painter);
+                Harness.Frame(engine);
+                Assert.Contains(painter, (IEnumerable<EngineComponent>)Harness.Field(engine.EngineComponents, "_safedlist"));
+            }
+        }
+
+        [Fact]
         public void TheResolutionScalesTheCameras()
         {
             using (TestEngine engine = TestEngine.Run())
@@ -164,6 +179,15 @@ namespace PinkyVsBlocks.Tests
                 Assert.Equal(ab, font.Length("A", 1f) + font.Length("B", 1f));
                 Assert.Equal(font.Length("A", 1f) + 26, font.Length("A ", 1f));
                 Assert.InRange(font.Length("AB", 0.5f), ab / 2 - 1, ab / 2 + 1);
+                // Lower-case text is fitted to a width as the capitals it is drawn with.
+                Color[] blank = engine.Frame();
+                font.Write(engine.Cameras2D["fullscreen"], "AB", new Vector2(640, 300), 400);
+                Harness.Frame(engine);
+                Color[] upper = engine.Frame();
+                font.Write(engine.Cameras2D["fullscreen"], "ab", new Vector2(640, 300), 400);
+                Harness.Frame(engine);
+                Assert.NotEqual(blank, upper);
+                Assert.Equal(upper, engine.Frame());
             }
         }
 
@@ -240,6 +264,12 @@ namespace PinkyVsBlocks.Tests
                 Harness.Release();
                 Assert.True(keyboard.A);
                 Assert.Equal(1, keyboard.StickRight.Y);
+                // A pad that follows another one's state tells when that pad is switched on.
+                GameController follower = new GameController();
+                GameControllerPowerState? power = null;
+                follower.PowerSwitched += (s, e) => power = e.Power;
+                follower.CopyState(keyboard, new GameTime());
+                Assert.Equal(GameControllerPowerState.On, power);
             }
         }
 
