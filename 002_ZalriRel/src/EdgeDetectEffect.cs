@@ -72,8 +72,8 @@ namespace ZalriRel
             string technique = "EdgeDetect";
             EdgeDetectFX.CurrentTechnique = EdgeDetectFX.Techniques[technique];
 
-            // In Deferred mode the sprite is drawn only at spriteBatch.End, so the effect pass
-            // starts before End and ends after it. Blend mode None writes the pixels opaque.
+            // In Deferred mode the sprite is drawn only at spriteBatch.End, where the batch applies
+            // the effect. Opaque blending writes the pixels opaque.
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque, null, null, null, EdgeDetectFX);
 
 

@@ -954,8 +954,7 @@ namespace ZalriRel
         }
 
         /// <summary>
-        /// The Update time event is ended even when ShowPerfMonitor is false, while it was only
-        /// started when it is true.
+        /// The Update time event is started and ended only when ShowPerfMonitor is true.
         /// </summary>
         protected override void Update(GameTime gameTime)
         {
@@ -986,7 +985,10 @@ namespace ZalriRel
             {
                 pair.Value.Update(gameTime);
             }
-            PerfMonitor.EndTimeEvent(DateTime.Now, PerfData.Update);
+            if (ShowPerfMonitor)
+            {
+                PerfMonitor.EndTimeEvent(DateTime.Now, PerfData.Update);
+            }
             this._status.Updating = false;
         }
         #region Menus

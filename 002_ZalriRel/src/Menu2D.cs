@@ -110,6 +110,7 @@ namespace ZalriRel
                 if (item.Value.IsEnabled && _active < 0)
                 {
                     _active = i;
+                    item.Value.Active = true;
                 }
                 i++;
             }

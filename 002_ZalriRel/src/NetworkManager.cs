@@ -249,9 +249,9 @@ namespace ZalriRel
         /// <param name="gamer">Juegador</param>
         public void AddLocalPlayer(SignedInGamer gamer)
         {
-            // Local players are only tracked after StartSession has created the list. Adds beyond
-            // the maximum, or with a repeated gamertag, are ignored without notice.
-            if (_localplayers.Count < _maximumLocalPlayers)
+            // Local players are only tracked after StartSession has created the list. Adds before
+            // it, beyond the maximum, or with a repeated gamertag, are ignored without notice.
+            if (_localplayers != null && _localplayers.Count < _maximumLocalPlayers)
             {
                 bool exist = false;
                 // Comprobación de existencia
@@ -276,8 +276,9 @@ namespace ZalriRel
         /// <param name="gamer">Juegador</param>
         public void RemoveLocalPlayer(SignedInGamer gamer)
         {
-            // The player is removed by reference, not by gamertag.
-            _localplayers.Remove(gamer);
+            // The player is removed by reference, not by gamertag, once a session made the list.
+            if (_localplayers != null)
+                _localplayers.Remove(gamer);
         }
 
         /// <summary>

@@ -94,15 +94,15 @@ namespace ZalriRel
 
         public void StartTimeEvent(DateTime dateTime, PerfData data)
         {
-            // Builds a time of day that includes the day of month, so a measurement crossing
-            // midnight at month end gives a negative difference.
-            this._timecontrol[(int)data].Last = new TimeSpan(dateTime.Day, dateTime.Hour, dateTime.Minute, dateTime.Second, dateTime.Millisecond);
+            // The full date and time, so a measurement crossing midnight or a month end still
+            // gives the time it took.
+            this._timecontrol[(int)data].Last = new TimeSpan(dateTime.Ticks);
             this._timecontrol[(int)data].Count++;
         }
 
         public void EndTimeEvent(DateTime dateTime, PerfData data)
         {
-            TimeSpan diff = new TimeSpan(dateTime.Day, dateTime.Hour, dateTime.Minute, dateTime.Second, dateTime.Millisecond);
+            TimeSpan diff = new TimeSpan(dateTime.Ticks);
             this._timecontrol[(int)data].TimeAmount += (diff.TotalMilliseconds - this._timecontrol[(int)data].Last.TotalMilliseconds);
         }
        

@@ -97,9 +97,8 @@ namespace ZalriRel
 
         protected override void Updater(GameTime gameTime)
         {
-            // Milliseconds is only the millisecond component of the elapsed time, so a frame of
-            // one second or more loses its whole seconds here.
-            _physicsSimulator2D.Update(gameTime.ElapsedGameTime.Milliseconds * 0.001f);
+            // The whole elapsed time, seconds included.
+            _physicsSimulator2D.Update((float)gameTime.ElapsedGameTime.TotalMilliseconds * 0.001f);
             float timeSinceLastFrame = (float)((float)gameTime.ElapsedGameTime.Ticks / 10000000.0f);
             // Caps the 3D step at 1/60 s, so a slow 50 ms frame advances the 3D world only 16.7
             // ms.

@@ -106,7 +106,7 @@ namespace ZalriRel
                              null,
                              Color.White,
                              0,
-                             new Vector2(1f + _rectangleTexture.Width/2f, 1f + _rectangleTexture.Height/2),
+                             new Vector2(1f + _rectangleTexture.Width/2f, 1f + _rectangleTexture.Height/2f),
                              1f,
                              SpriteEffects.None,
                              _layer);

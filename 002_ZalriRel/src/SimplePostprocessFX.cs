@@ -51,7 +51,13 @@ namespace ZalriRel
 		public override void LoadContent()
 		{	
 			// The targets use the back buffer size and format at load time, so this must run again
-			// after the resolution changes.
+			// after the resolution changes; the previous ones are disposed then.
+			if (spriteBatch != null)
+			{
+				spriteBatch.Dispose();
+				resolveTarget.Dispose();
+				renderTarget.Dispose();
+			}
 			spriteBatch = new SpriteBatch(Engine.GraphicsDevice);
 			PostEffect = this.Engine.Content.Load<Effect>(_shader);
 
@@ -87,8 +93,8 @@ namespace ZalriRel
 			 */
 			spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque, null, null, null, PostEffect);
 
-			// Only the first pass of the current technique is applied; further passes in the
-			// shader are ignored.
+			// The batch applies the effect's current technique to the sprite when it draws it, at
+			// End.
 
 			// The viewport area of the resolved frame is drawn at the same size to the top left
 			// corner of the current target, with blending off so it replaces what was there.

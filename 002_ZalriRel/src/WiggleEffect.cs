@@ -57,7 +57,13 @@ namespace ZalriRel
 		public override void LoadContent()
 		{	
 			// The targets take the size and format of the back buffer at load time, so this must
-			// be called again after a resolution change.
+			// be called again after a resolution change; the previous ones are disposed then.
+			if (spriteBatch != null)
+			{
+				spriteBatch.Dispose();
+				resolveTarget.Dispose();
+				renderTarget.Dispose();
+			}
 			spriteBatch = new SpriteBatch(Engine.GraphicsDevice);
 			wiggleEffect = this.Engine.Content.Load<Effect>("Content/Effects/Postprocess/wiggle");
 
@@ -93,8 +99,8 @@ namespace ZalriRel
 			 */
 			spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque, null, null, null, wiggleEffect);
 
-			// The effect is begun inside the sprite batch so its first pass applies to the sprite
-			// quad drawn below; Begin and End must pair in reverse order.
+			// The batch applies the effect to the sprite quad drawn below at End, so the timer set
+			// here is the one it uses.
 
             wiggleEffect.Parameters["fTimer"].SetValue(m_Timer);
 
@@ -112,9 +118,8 @@ namespace ZalriRel
 
         public override void Updater(GameTime gameTime)
         {
-            // The timer grows by 2 per second of game time; 16 ms adds 0.032. Milliseconds is only
-            // the millisecond part, so a frame of one second or more adds less than it lasted.
-            m_Timer += gameTime.ElapsedGameTime.Milliseconds / 500.0f;
+            // The timer grows by 2 per second of game time; 16 ms adds 0.032.
+            m_Timer += (float)gameTime.ElapsedGameTime.TotalMilliseconds / 500.0f;
 
 
         }

@@ -120,9 +120,10 @@ namespace ZalriRel
         {
             // The messages appear swapped: a missing cue reports "Sound Bank not found.", and a
             // missing bank reports "Sound not found."
+            Cue cue;
             if (GetSoundBank(bank) != null)
-                if (GetSoundBank(bank).GetCue(sound) != null)
-                    return GetSoundBank(bank).GetCue(sound);
+                if ((cue = GetSoundBank(bank).GetCue(sound)) != null)
+                    return cue;
                 else
                     throw new KeyNotFoundException("Sound Bank not found.");
             else
@@ -160,9 +161,11 @@ namespace ZalriRel
         /// <param name="sound">Sound</param>
         public void PlayOnce(string bank, string sound)
         {
+            // The cue made for the check is the one played.
+            Cue cue;
             if (GetSoundBank(bank) != null)
-                if (GetSoundBank(bank).GetCue(sound) != null)
-                    GetSoundBank(bank).PlayCue(sound);
+                if ((cue = GetSoundBank(bank).GetCue(sound)) != null)
+                    cue.Play();
                 else
                     throw new KeyNotFoundException("Sound Bank not found.");
             else
@@ -233,6 +236,7 @@ namespace ZalriRel
 
             foreach (string k in paradas)
             {
+                _playing[k].Dispose();
                 _playing.Remove(k);
             }
         }
@@ -242,8 +246,11 @@ namespace ZalriRel
         /// </summary>
         public void Clear()
         {
-            // Banks are only removed from the table, not disposed, while the playing cues are
-            // disposed.
+            // Banks and playing cues are disposed.
+            foreach (KeyValuePair<string, WaveBank> pair in _waves)
+                pair.Value.Dispose();
+            foreach (KeyValuePair<string, SoundBank> pair in _sounds)
+                pair.Value.Dispose();
             _waves.Clear();
             _sounds.Clear();
 
