@@ -10,7 +10,7 @@ namespace PinkyVsBlocks {
         public int Speed;
         public int DesplY;
         public string Description;
-        public int[] PertimedBlocks;
+        public int[] PermittedBlocks;
         public int[,] Data;
         public Point Spawn;
         public Point Pass;

@@ -53,8 +53,8 @@ namespace PinkyVsBlocks
         RenderTarget2D _rendertargetgame;
         Texture2D _resolvedbg;
 
-        Microsoft.Xna.Framework.PlayerIndex _playerpinky;
-        Microsoft.Xna.Framework.PlayerIndex _playerblocks;
+        PlayerIndex _playerpinky;
+        PlayerIndex _playerblocks;
 
         FadeEffect _fade;
 
@@ -136,11 +136,10 @@ namespace PinkyVsBlocks
 
             Engine.PlaySound("xact", "sb1", "gametheme","theme"); 
 
-            DateTime date = DateTime.Now;
-            _gamehash = Convert.ToString(date.Ticks);
+            _gamehash = Convert.ToString(DateTime.Now.Ticks);
         }
         
-        public Boards(PinkyvsBlocks game, string filename, Camera2D cam,Camera2D camscore,Camera2D camfull,Microsoft.Xna.Framework.PlayerIndex playerpinky,Microsoft.Xna.Framework.PlayerIndex playerblocks,DifficultyLevel difficulty)
+        public Boards(PinkyvsBlocks game, string filename, Camera2D cam,Camera2D camscore,Camera2D camfull,PlayerIndex playerpinky,PlayerIndex playerblocks,DifficultyLevel difficulty)
             : this(game,cam,camscore,camfull)
         {
             _difficulty = difficulty;
@@ -194,7 +193,7 @@ namespace PinkyVsBlocks
             }
         }
 
-        public void LoadGame(string gametag)
+        public void LoadGame(string gamertag)
         {
             if (!PinkyGame.GlobalSaveDevice.HasValidStorageDevice)
             {
@@ -207,14 +206,14 @@ namespace PinkyVsBlocks
             {
                 using (StorageContainer container = PinkyGame.GlobalSaveDevice.Device.OpenContainer(PinkyGame.GlobalSaveDevice.StorageContainerName))
                 {
-                    string filename = Path.Combine(container.Path, gametag + @"_savedboards.sav");
+                    string filename = Path.Combine(container.Path, gamertag + @"_savedboards.sav");
                     LoadLevel(filename);
                 }
 
                 // A checkpoint is made of two files: the board layout read above and this record
                 // holding Pinky, difficulty and control data. Any failure in either one returns to
                 // the main menu.
-                XmlSaveData<BoardSaveData> boarddata = new XmlSaveData<BoardSaveData>(gametag + "_single.sav");
+                XmlSaveData<BoardSaveData> boarddata = new XmlSaveData<BoardSaveData>(gamertag + "_single.sav");
                 PinkyGame.GlobalSaveDevice.Load(boarddata);
 
                 _playerpinky = boarddata.Data.Control;
@@ -226,7 +225,7 @@ namespace PinkyVsBlocks
                 _pinky = new Pinky(Engine, boarddata.Data.PinkyLives, _camscore, this);
                 Engine.RegisterPhysical2DEntity(_pinky, _camgame.Name);
                 _pinky.PBody.Position = boarddata.Data.PinkyLocation;
-                _pinky.PBody.LinearVelocity.Y = boarddata.Data.PinkyLinearVelocity; ;
+                _pinky.PBody.LinearVelocity.Y = boarddata.Data.PinkyLinearVelocity;
                 _pinky.SuperJumpCD = boarddata.Data.PinkySuperjumpCD;
                 _pinky.TeleportCD = boarddata.Data.PinkyTeleportCD;
                 _pinky.FacingLeft = false;
@@ -291,7 +290,7 @@ namespace PinkyVsBlocks
             SaveLevel(gamer.Gamertag);
         }
 
-        public void SaveLevel(string gametag)
+        public void SaveLevel(string gamertag)
         {
             if (!PinkyGame.GlobalSaveDevice.HasValidStorageDevice)
             {
@@ -300,7 +299,7 @@ namespace PinkyVsBlocks
 
             using (StorageContainer container = PinkyGame.GlobalSaveDevice.Device.OpenContainer(PinkyGame.GlobalSaveDevice.StorageContainerName))
             {
-                string filename = Path.Combine(container.Path, gametag + "_savedboards.sav");
+                string filename = Path.Combine(container.Path, gamertag + "_savedboards.sav");
 
                 // The layout is written in the same order LoadLevel reads it: the current board
                 // index, then for each board its description key, piece digits, width, height,
@@ -315,9 +314,9 @@ namespace PinkyVsBlocks
                     twriter.WriteLine(board.Description);
 
                     string perblocks = "";
-                    for (int j = 0; j < board.PertimedBlocks.Length; j++)
+                    for (int j = 0; j < board.PermittedBlocks.Length; j++)
                     {
-                        perblocks += board.PertimedBlocks[j];
+                        perblocks += board.PermittedBlocks[j];
                     }
                     twriter.WriteLine(perblocks);
 
@@ -427,7 +426,7 @@ namespace PinkyVsBlocks
                 board.BaseX = basex;
                 board.BaseY = basey;
                 board.ID = count;
-                board.PertimedBlocks = new int[2];
+                board.PermittedBlocks = new int[2];
                 board.Description = PinkyGame.Locales.GetString(line);
 
                 string differentpieces = sreader.ReadLine();
@@ -435,10 +434,10 @@ namespace PinkyVsBlocks
                 {
                     // Each character of this line is one digit, giving the maximum blue and then
                     // yellow block counts for a piece. Values outside 0 to 2 are stored as 0.
-                    board.PertimedBlocks[i] = Convert.ToInt32(differentpieces[i]+"");
-                    if (board.PertimedBlocks[i] < 0 || board.PertimedBlocks[i] > 2)
+                    board.PermittedBlocks[i] = Convert.ToInt32(differentpieces[i]+"");
+                    if (board.PermittedBlocks[i] < 0 || board.PermittedBlocks[i] > 2)
                     {
-                        board.PertimedBlocks[i] = 0;
+                        board.PermittedBlocks[i] = 0;
                     }
                 }
                 board.Width = Convert.ToInt32(sreader.ReadLine());
@@ -757,16 +756,16 @@ namespace PinkyVsBlocks
                 TimeSpan timespan = new TimeSpan(0, 0, 0, 0, (int)_pinky.TeleportCD);
                 // The cooldown in milliseconds is turned into a DateTime only so it can be
                 // formatted as mm:ss. For example, 75000 ms shows as 01:15.
-                DateTime blah = new DateTime();
+                DateTime clock = new DateTime();
                 if (timespan.Ticks > 0)
                 {
-                    blah = new DateTime(timespan.Ticks);
+                    clock = new DateTime(timespan.Ticks);
                 }
 
                 if (_pinky.TeleportCD > 0)
                 {
                     tfont.SetCurrentSprite("YELLOW");
-                    tfont.Write(_camscore, blah.ToString("mm:ss"), new Vector2((125 + offset), 595), .18f);
+                    tfont.Write(_camscore, clock.ToString("mm:ss"), new Vector2((125 + offset), 595), .18f);
                 }
                 else
                 {
@@ -779,17 +778,17 @@ namespace PinkyVsBlocks
                 _pinky.DrawAt(_camscore, new Vector2(_camscore.Offset.X + 12+36+offset, _camscore.Offset.Y + 672), .8f);
                 _pinky.CurrentSprite = oldsprite;
 
-                // blah keeps the teleport value when the super jump cooldown is zero, but in that
+                // clock keeps the teleport value when the super jump cooldown is zero, but in that
                 // case the READY text is drawn instead of the time.
                 timespan = new TimeSpan(0, 0, 0, 0, (int)_pinky.SuperJumpCD);
                 if (timespan.Ticks > 0)
                 {
-                    blah = new DateTime(timespan.Ticks);
+                    clock = new DateTime(timespan.Ticks);
                 }
                 if (_pinky.SuperJumpCD > 0)
                 {
                     tfont.SetCurrentSprite("YELLOW"); 
-                    tfont.Write(_camscore, blah.ToString("ss"), new Vector2((110 + offset), 648), .7f * .4f);
+                    tfont.Write(_camscore, clock.ToString("ss"), new Vector2((110 + offset), 648), .7f * .4f);
                 }
                 else
                 {
@@ -891,7 +890,7 @@ namespace PinkyVsBlocks
             if (board.IsTimeAttack)
             {
                 TimeSpan timespan = new TimeSpan(0, 0, 0, 0, (int)_timelimit);
-                DateTime blah = new DateTime(Math.Max(0, timespan.Ticks));
+                DateTime clock = new DateTime(Math.Max(0, timespan.Ticks));
                 
                 tfont.SetCurrentSprite("YELLOW");
                 float scale = .5f;
@@ -907,24 +906,24 @@ namespace PinkyVsBlocks
                 {
                     if (_timelimit > 0)
                     {
-                        tfont.Write(cam, blah.ToString("mm:ss"), new Vector2(cam.Source.Width / 2, 30), .4f);
+                        tfont.Write(cam, clock.ToString("mm:ss"), new Vector2(cam.Source.Width / 2, 30), .4f);
                     }
                     else
                     {
-                        tfont.Write(cam, blah.ToString("00:00"), new Vector2(cam.Source.Width / 2, 30), .4f);
+                        tfont.Write(cam, clock.ToString("00:00"), new Vector2(cam.Source.Width / 2, 30), .4f);
                     }
                 }
             }
-            float second = 1f;
-            float third = .35f*.8f;
-            float fourth = 1.65f;
+            float levelscale = 1f;
+            float descriptionscale = .35f*.8f;
+            float gameoverscale = 1.65f;
 
             // Text sizes are scaled down in split-screen mode, where each view is smaller.
             if (PinkyGame.ISDUALSCREEN)
             {
-                second /= 2.2f;
-                third /= 2.2f;
-                fourth /= 3.0f;
+                levelscale /= 2.2f;
+                descriptionscale /= 2.2f;
+                gameoverscale /= 3.0f;
             }
             // The level banner stays on screen until one second after the countdown has passed
             // zero, because _countdownstart keeps decreasing below 0.
@@ -932,14 +931,14 @@ namespace PinkyVsBlocks
             {
                 tfont.SetCurrentSprite("RED");
 
-                int leveltext = tfont.Length(PinkyGame.Locales.GetString("LEVEL"), second);
-                int numberleveltext = tfont.Length("" + (currentboard + 1), second) + (int)(70*second);
+                int leveltext = tfont.Length(PinkyGame.Locales.GetString("LEVEL"), levelscale);
+                int numberleveltext = tfont.Length("" + (currentboard + 1), levelscale) + (int)(70*levelscale);
 
                 int centerx = _camgame.Source.Width / 2;
 
-                tfont.Write(_camgame, PinkyGame.Locales.GetString("LEVEL"), new Vector2(centerx - (numberleveltext / 2), 200), second);
+                tfont.Write(_camgame, PinkyGame.Locales.GetString("LEVEL"), new Vector2(centerx - (numberleveltext / 2), 200), levelscale);
                 tfont.SetCurrentSprite("YELLOW");
-                tfont.Write(_camgame, "" + (currentboard + 1), new Vector2(centerx + (leveltext / 2), 200), second);
+                tfont.Write(_camgame, "" + (currentboard + 1), new Vector2(centerx + (leveltext / 2), 200), levelscale);
                 if (!PinkyGame.ISDUALSCREEN)
                 {
                     tfont.SetCurrentSprite("PINK");
@@ -951,7 +950,7 @@ namespace PinkyVsBlocks
                     {
                         for (int i = 0; i < split.Length; i++)
                         {
-                            tfont.Write(_camgame, split[i], new Vector2(centerx, currenty), third);
+                            tfont.Write(_camgame, split[i], new Vector2(centerx, currenty), descriptionscale);
                             currenty += 65;
                         }
                     }
@@ -963,16 +962,16 @@ namespace PinkyVsBlocks
                 if (!TAWINNER)
                 {
                     tfont.SetCurrentSprite("RED");
-                    tfont.Write(_camgame, PinkyGame.Locales.GetString("GAME"), new Vector2(centerx, 220), fourth);
-                    tfont.Write(_camgame, PinkyGame.Locales.GetString("OVER"), new Vector2(centerx, 400), fourth);
+                    tfont.Write(_camgame, PinkyGame.Locales.GetString("GAME"), new Vector2(centerx, 220), gameoverscale);
+                    tfont.Write(_camgame, PinkyGame.Locales.GetString("OVER"), new Vector2(centerx, 400), gameoverscale);
                 }
                 else
                 {
                     if (!Guide.IsTrialMode) 
                     {
                         tfont.SetCurrentSprite("GREEN");
-                        tfont.Write(_camgame, PinkyGame.Locales.GetString("YOU"), new Vector2(centerx, 220), fourth);
-                        tfont.Write(_camgame, PinkyGame.Locales.GetString("WIN"), new Vector2(centerx, 400), fourth);
+                        tfont.Write(_camgame, PinkyGame.Locales.GetString("YOU"), new Vector2(centerx, 220), gameoverscale);
+                        tfont.Write(_camgame, PinkyGame.Locales.GetString("WIN"), new Vector2(centerx, 400), gameoverscale);
                     }
                     else
                     {
@@ -1011,13 +1010,13 @@ namespace PinkyVsBlocks
             {
                 // A board whose file allows zero blocks of both colours never spawns pieces, and
                 // GoNext returns without a current piece.
-                if (board.PertimedBlocks[0] == 0 && board.PertimedBlocks[1] == 0)
+                if (board.PermittedBlocks[0] == 0 && board.PermittedBlocks[1] == 0)
                 {
                     return;
                 }
-                // Each piece gets from 1 up to PertimedBlocks[0] blue blocks and from 1 up to
-                // PertimedBlocks[1] yellow blocks, picked at random.
-                _nextPiece = new Piece(Engine, Engine.Rnd.Next(board.PertimedBlocks[0])+1, Engine.Rnd.Next(board.PertimedBlocks[1])+1, _block, this);
+                // Each piece gets from 1 up to PermittedBlocks[0] blue blocks and from 1 up to
+                // PermittedBlocks[1] yellow blocks, picked at random.
+                _nextPiece = new Piece(Engine, Engine.Rnd.Next(board.PermittedBlocks[0])+1, Engine.Rnd.Next(board.PermittedBlocks[1])+1, _block, this);
                 _nextPiece.DrawMode = EntDrawMode.Dynamic;
                 Engine.RegisterDrawable2DEntity(_nextPiece, _camgame.Name);
             }
@@ -1084,7 +1083,7 @@ namespace PinkyVsBlocks
 
             _currentPiece = _nextPiece;
             _currentPiece.DrawMode = EntDrawMode.Static;
-            _nextPiece = new Piece(Engine, Engine.Rnd.Next(board.PertimedBlocks[0])+1, Engine.Rnd.Next(board.PertimedBlocks[1])+1, _block, this);
+            _nextPiece = new Piece(Engine, Engine.Rnd.Next(board.PermittedBlocks[0])+1, Engine.Rnd.Next(board.PermittedBlocks[1])+1, _block, this);
             _nextPiece.DrawMode = EntDrawMode.Dynamic;
             
             // The preview piece is placed at fixed pixel coordinates in the score panel. It is
@@ -1958,7 +1957,7 @@ namespace PinkyVsBlocks
                     {
                         if (!_pinky.AimingTeleport)
                         {
-                            _pinky.MoveTo(new Vector2(_pinky.PBody.Position.X - (float)1,_pinky.PBody.Position.Y));
+                            _pinky.MoveTo(new Vector2(_pinky.PBody.Position.X - 1,_pinky.PBody.Position.Y));
                             _pinky.SetCurrentSprite(@"MOVING", SpriteEffects.FlipHorizontally);
                             _pinky.FacingLeft = true;
 
@@ -1982,7 +1981,7 @@ namespace PinkyVsBlocks
                     {
                         if (!_pinky.AimingTeleport)
                         {
-                            _pinky.MoveTo(new Vector2(_pinky.PBody.Position.X + (float)1, _pinky.PBody.Position.Y));
+                            _pinky.MoveTo(new Vector2(_pinky.PBody.Position.X + 1, _pinky.PBody.Position.Y));
                             _pinky.SetCurrentSprite(@"MOVING", SpriteEffects.None);
                             _pinky.FacingLeft = false;
 

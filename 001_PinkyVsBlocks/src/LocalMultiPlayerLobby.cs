@@ -134,10 +134,10 @@ namespace PinkyVsBlocks
         {
             GameController[] pads = new GameController[4];
 
-            pads[0] = ZalriRel.GameControls.Get360PadState(PlayerIndex.One);
-            pads[1] = ZalriRel.GameControls.Get360PadState(PlayerIndex.Two);
-            pads[2] = ZalriRel.GameControls.Get360PadState(PlayerIndex.Three);
-            pads[3] = ZalriRel.GameControls.Get360PadState(PlayerIndex.Four);
+            pads[0] = GameControls.Get360PadState(PlayerIndex.One);
+            pads[1] = GameControls.Get360PadState(PlayerIndex.Two);
+            pads[2] = GameControls.Get360PadState(PlayerIndex.Three);
+            pads[3] = GameControls.Get360PadState(PlayerIndex.Four);
 
             for (int i = 0; i < 4; i++)
             {
@@ -248,17 +248,17 @@ namespace PinkyVsBlocks
                 }
                 else if (pads[i].Start && _playerstatus[i] == MultiplayerPlayerStatus.Ready && _numplayers > 1)
                 {
-                    bool wr = true;
+                    bool allready = true;
                     // Any player still In, joined but not Ready, blocks the start.
                     for (int j = 0; j < 4; j++)
                     {
                         if (_playerstatus[j] == MultiplayerPlayerStatus.In)
                         {
-                            wr = false;
+                            allready = false;
                         }
                     }
 
-                    if (wr)
+                    if (allready)
                     {
                         // With one pair empty the other pair plays a single screen, the left slot
                         // steering Pinky and the right slot placing blocks.

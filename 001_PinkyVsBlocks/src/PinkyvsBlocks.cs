@@ -75,7 +75,7 @@ namespace PinkyVsBlocks
         /// <summary>
         /// indicates that a language has been selected
         /// </summary>
-        private  bool _languajeselected;
+        private  bool _languageselected;
         #region novedades
         HelpScreen HowToPlayScreen;
         CreditsScreen CreditsScreen;
@@ -129,7 +129,7 @@ namespace PinkyVsBlocks
             _existsavegame = false;
 
             Locales.Default = Languages.English;
-            _languajeselected = false;
+            _languageselected = false;
             // The game always starts at the language screen; English is set as a default so
             // strings resolve before a choice is made.
             LoadNewContent(Engine.LoadingScreenMode.WithMenuReturn, LanguageSelectLoader, EngineClearMode.FullClear);
@@ -165,7 +165,7 @@ namespace PinkyVsBlocks
             {
                 TRIALMODE = false;
                 Engine.ContentLoader contentOp = MainMenuLoader;
-                if (!_languajeselected) contentOp = LanguageSelectLoader;
+                if (!_languageselected) contentOp = LanguageSelectLoader;
                 // An active tutorial is not interrupted by the reload; any other game, or no game
                 // at all, is replaced.
                 if (_boards1 != null && !_boards1.IsTutorial)
@@ -214,21 +214,21 @@ namespace PinkyVsBlocks
             AddMenu("langselect", new Menu2D(this, "Ents/menus/idioma.xml", null));
             SetMenuItemAction("langselect", "english", delegate
             {
-                _languajeselected = true;
+                _languageselected = true;
                 Locales.Default = Languages.English;
                 LoadNewContent(Engine.LoadingScreenMode.WithMenuReturn,
                     MainMenuLoader, EngineClearMode.FullClear);
             });
             SetMenuItemAction("langselect", "spanish", delegate
             {
-                _languajeselected = true;
+                _languageselected = true;
                 Locales.Default = Languages.Spanish;
                 LoadNewContent(Engine.LoadingScreenMode.WithMenuReturn,
                     MainMenuLoader, EngineClearMode.FullClear);
             });
             SetMenuItemAction("langselect", "italiano", delegate
             {
-                _languajeselected = true;
+                _languageselected = true;
                 Locales.Default = Languages.Italian;
                 LoadNewContent(Engine.LoadingScreenMode.WithMenuReturn,
                     MainMenuLoader, EngineClearMode.FullClear);

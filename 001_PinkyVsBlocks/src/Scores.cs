@@ -180,7 +180,7 @@ namespace PinkyVsBlocks {
         /// Keeps one row per hash for each difficulty and raises its level only when the new level
         /// is higher. Tutorial is never recorded.
         /// </summary>
-        public void AddSingle(string gametag, int level, DifficultyLevel diff, string hash) {
+        public void AddSingle(string gamertag, int level, DifficultyLevel diff, string hash) {
             SingleData sd = null;
             List<SingleData> ls = null;
             switch (diff) {
@@ -206,7 +206,7 @@ namespace PinkyVsBlocks {
             }
             if (!found) {
                 sd = new SingleData();
-                sd.Gametag = gametag;
+                sd.Gametag = gamertag;
                 sd.Hash = hash;
                 sd.MaxLevel = level;
                 switch (diff) {
