@@ -6,7 +6,7 @@ namespace PinkyVsBlocks
 {
     public struct BoardSaveData
     {
-        public Microsoft.Xna.Framework.PlayerIndex Control;
+        public PlayerIndex Control;
 
         public Vector2 PinkyLocation;
         public double PinkySuperjumpCD;

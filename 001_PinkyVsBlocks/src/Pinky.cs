@@ -236,8 +236,8 @@ namespace PinkyVsBlocks {
             this.Lives.Add(p);
             // Random start within the first 100 pixels of the panel, and a speed of 0.25 to 1
             // pixel per frame.
-            p.MoveTo(new Vector2(_livesrect.X + 20 + ZalriRel.Engine.Rnd.Next(100), _livesrect.Y + 20));
-            p._speed = (ZalriRel.Engine.Rnd.Next(4) + 1) / 4f;
+            p.MoveTo(new Vector2(_livesrect.X + 20 + Engine.Rnd.Next(100), _livesrect.Y + 20));
+            p._speed = (Engine.Rnd.Next(4) + 1) / 4f;
             this.Engine.RegisterPhysical2DEntity(p, _camscore.Name, 1);
         }
         public void DoTeleport() {
@@ -300,15 +300,15 @@ namespace PinkyVsBlocks {
                         this.CanJump = false;
                 }
                 if (this.FacingLeft) {
-                    this.SetCurrentSprite("MOVING", Microsoft.Xna.Framework.Graphics.SpriteEffects.FlipHorizontally);
+                    this.SetCurrentSprite("MOVING", SpriteEffects.FlipHorizontally);
                     this.MoveTo(new Vector2(this.PBody.Position.X - _speed, this.PBody.Position.Y));
                 } else {
-                    this.SetCurrentSprite("MOVING", Microsoft.Xna.Framework.Graphics.SpriteEffects.None);
+                    this.SetCurrentSprite("MOVING", SpriteEffects.None);
                     this.MoveTo(new Vector2(this.PBody.Position.X + _speed, this.PBody.Position.Y));
                 }
                 // About a 1 in 10 chance per frame of a hop while standing.
-                if (this.CanJump && ZalriRel.Engine.Rnd.Next(10) == 1)
-                    this.PBody.ApplyForce(new Vector2(0, -5000 - ZalriRel.Engine.Rnd.Next(2000)));
+                if (this.CanJump && Engine.Rnd.Next(10) == 1)
+                    this.PBody.ApplyForce(new Vector2(0, -5000 - Engine.Rnd.Next(2000)));
             } else if (!_myboards.PAUSED && !DISABLEDCDS && !Microsoft.Xna.Framework.GamerServices.Guide.IsVisible) {
                 if (!_myboards.IsTutorial) {
                     this._superjumpcount += gameTime.ElapsedGameTime.TotalMilliseconds;
