@@ -55,7 +55,7 @@ namespace PinkyVsBlocks
 		protected override void Updater(GameTime gameTime)
 		{
 			GameController gpad = Engine.Controls.AnyController;
-			gpad.StrickLeftToPad();
+			gpad.StickLeftToPad();
 
 			// Edge-triggered: acts only on the frame a button goes down, so holding it steps one
 			// page.

@@ -143,7 +143,7 @@ namespace PinkyVsBlocks
             {
                 // This lets the left stick drive the Left and Right checks below as well as the
                 // pad.
-                pads[i].StrickLeftToPad();
+                pads[i].StickLeftToPad();
 
                 // Back on any pad leaves the lobby for the main menu at once.
                 if (pads[i].Back)

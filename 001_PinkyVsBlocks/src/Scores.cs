@@ -320,7 +320,7 @@ namespace PinkyVsBlocks {
             if (!this.Engine.IsActive)
                 return;
             GameController gc = this.Engine.Controls.AnyController;
-            gc.StrickLeftToPad();
+            gc.StickLeftToPad();
             // B on page 1 leaves the screen; on later pages B goes back one page.
             if (gc.Back || (gc.B && !gc.PrevState.B && this.Page == 1)) {
                 this._game.UnregisterDrawable2DEntity(this);

@@ -30,11 +30,11 @@ namespace ZalriRel
             this.p_body.CollisionSkin = p_skin;
             // SetMass returns the centre-of-mass offset; the skin is shifted by its negative so
             // the body origin sits at that centre.
-            Vector3 velOffset = this.SetMass(.5f);
+            Vector3 com = this.SetMass(.5f);
             this.p_body.MoveTo(position, orientation);
             // Moves first, then shifts the skin, then enables the body; the shift relies on the
             // offset from SetMass.
-            this.p_skin.ApplyLocalTransform(new JigLibX.Math.Transform(-velOffset, Matrix.Identity));
+            this.p_skin.ApplyLocalTransform(new JigLibX.Math.Transform(-com, Matrix.Identity));
             this.p_body.EnableBody();
 
             // Scales the drawn model by 10, separately from the collision shapes.

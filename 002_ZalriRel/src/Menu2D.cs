@@ -134,8 +134,8 @@ namespace ZalriRel
         private void LoadMenu(XMLContainer menunode)
         {
             int p = 0;
-            bool seton = false;
-            string ff = null;
+            bool activeset = false;
+            string selectedname = null;
             int y = 0;
 
             var bx = menunode.GetFirstChild("background");
@@ -186,7 +186,7 @@ namespace ZalriRel
             if (cx != null)
             {
                 _delay = cx.GetIntegerAttribute("delay");
-                ff = cx.GetStringAttribute("selected");
+                selectedname = cx.GetStringAttribute("selected");
             }
 
             var px = menunode.GetFirstChild("location");
@@ -207,14 +207,14 @@ namespace ZalriRel
                     case "text":
                         _items.Add(ix.GetStringAttribute("name")
                             , new MenuItem2DText(this.Engine, this, y
-                                , ix.GetBooleanAttribute("enabled"), p, ix.GetStringAttribute("text"), _texturefonts[ix.GetStringAttribute("font")], (float)ix.GetFloatAttribute("scale")));
+                                , ix.GetBooleanAttribute("enabled"), p, ix.GetStringAttribute("text"), _texturefonts[ix.GetStringAttribute("font")], ix.GetFloatAttribute("scale")));
                         break;
                     case "movablecontrol": {
                             MenuItem2DMovableControl i = new MenuItem2DMovableControl(
                                 this.Engine, this, y, ix.GetBooleanAttribute("enabled")
                                 , p, ix.GetStringAttribute("file")
                                 , ix.GetIntegerAttribute("margin")
-                                , ix.GetFloatAttribute("value"), (float)ix.GetFloatAttribute("scale"));
+                                , ix.GetFloatAttribute("value"), ix.GetFloatAttribute("scale"));
                             _items.Add(ix.GetStringAttribute("name"), i);
                             i.LoadContent();
                         } break;
@@ -222,7 +222,7 @@ namespace ZalriRel
                             MenuItem2DSelect s = new MenuItem2DSelect(
                                 this.Engine, this, y, ix.GetBooleanAttribute("enabled")
                                 , p, ix.GetStringAttribute("options").Split(new char[]{'/'})
-                                , ix.GetIntegerAttribute("initvalue"), _texturefonts[ix.GetStringAttribute("font")], (float)ix.GetFloatAttribute("scale"));
+                                , ix.GetIntegerAttribute("initvalue"), _texturefonts[ix.GetStringAttribute("font")], ix.GetFloatAttribute("scale"));
                             _items.Add(ix.GetStringAttribute("name"), s);
                             s.LoadContent();
                         } break;
@@ -233,12 +233,12 @@ namespace ZalriRel
                     // Without a "selected" name, the first enabled item becomes active. With one,
                     // only an enabled item of that name does. If that item is disabled, Open picks
                     // the first enabled item instead.
-                    if ((seton == false && ff == null)
-                        || ff == ix.GetStringAttribute("name"))
+                    if ((activeset == false && selectedname == null)
+                        || selectedname == ix.GetStringAttribute("name"))
                     {
                         _active = p;
                         _items[ix.GetStringAttribute("name")].Active = true;
-                        seton = true;
+                        activeset = true;
                     }
                 }
                 p++;
@@ -333,7 +333,7 @@ namespace ZalriRel
                 GameControls.Get360PadState(PlayerIndex.One), GameControls.Get360PadState(PlayerIndex.Two)
                 , GameControls.Get360PadState(PlayerIndex.Three), GameControls.Get360PadState(PlayerIndex.Four)
                 , GameControls.GetVirtual360PadState() };
-            Controller.StrickLeftToPad();
+            Controller.StickLeftToPad();
 
             // Fires only on the frame A goes down. A missing previous state counts as not pressed.
             if (Controller.A && (Controller.PrevState == null || (Controller.PrevState != null && !Controller.PrevState.A)))

@@ -88,13 +88,13 @@ namespace ZalriRel
 		{
 			PrimitiveProperties primitiveProperties = new PrimitiveProperties(PrimitiveProperties.MassDistributionEnum.Solid, PrimitiveProperties.MassTypeEnum.Density, mass);
 
-			float junk;
+			float bodyMass;
 			Vector3 com;
 			Matrix it, itCom;
 
-			this.p_skin.GetMassProperties(primitiveProperties, out junk, out com, out it, out itCom);
+			this.p_skin.GetMassProperties(primitiveProperties, out bodyMass, out com, out it, out itCom);
 			this.p_body.BodyInertia = itCom;
-			this.p_body.Mass = junk;
+			this.p_body.Mass = bodyMass;
 			return com;
 		}
 		#endregion

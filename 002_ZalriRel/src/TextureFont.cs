@@ -21,8 +21,8 @@ namespace ZalriRel
 
             if (asset != null)
             {
-                XMLContainer locales = new XMLContainer(asset);
-                XMLContainerNode tfontdata = locales.GetChild("textfontdata");
+                XMLContainer fontfile = new XMLContainer(asset);
+                XMLContainerNode tfontdata = fontfile.GetChild("textfontdata");
                 LoadData(tfontdata);
             }
         }
@@ -78,18 +78,18 @@ namespace ZalriRel
             Write(cam, text, pos, TextAlign.Centered, scale);
         }
 
-        public void Write(Camera2D cam, string text, Vector2 pos, TextAlign aling, float scale)
+        public void Write(Camera2D cam, string text, Vector2 pos, TextAlign align, float scale)
         {
             Viewport v = Engine.GraphicsDevice.Viewport;
             // Upper-cases first, so the map only needs capital letters and Length sees the same
             // characters that are drawn.
             text = text.ToUpper();
-            if (aling == TextAlign.Centered)
+            if (align == TextAlign.Centered)
             {
                 // Left alignment needs no shift, since pos is already the left edge.
                 pos.X -= (Length(text, scale) / 2);
             }
-            else if (aling == TextAlign.Right)
+            else if (align == TextAlign.Right)
             {
                 pos.X -= Length(text, scale);
             }

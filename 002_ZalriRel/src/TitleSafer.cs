@@ -48,7 +48,7 @@ namespace ZalriRel
             {
                 throw new System.InvalidOperationException("Controller must be assigned before update TitleSafer object.");
             }
-            this.Controller.StrickLeftToPad();
+            this.Controller.StickLeftToPad();
             if (this.Controller.Left)
             {
                 _tsRect.Width -= 2;

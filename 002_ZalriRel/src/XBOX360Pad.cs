@@ -3,7 +3,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.GamerServices;
-using MG = Microsoft.Xna.Framework.Graphics;
 
 namespace ZalriRel
 { 
@@ -186,8 +185,8 @@ namespace ZalriRel
      /// <summary>
      /// Angle of the stick with zero pointing up. For example, (0,1) gives PI/2 - PI/2 = 0.
      /// </summary>
-     public float GetRadiansFromStickLeft() { return (float)(Math.Atan2((double)this.StickLeft.Y, (double)(-StickLeft.X)) - (Math.PI / 2)); }
-     public float GetRadiansFromStickRight() { return (float)(Math.Atan2((double)this.StickRight.Y, (double)(-StickRight.X)) - (Math.PI / 2)); }
+     public float GetRadiansFromStickLeft() { return (float)(Math.Atan2(this.StickLeft.Y, -StickLeft.X) - (Math.PI / 2)); }
+     public float GetRadiansFromStickRight() { return (float)(Math.Atan2(this.StickRight.Y, -StickRight.X) - (Math.PI / 2)); }
 
      /// <summary>
      /// Forces the left stick to full deflection from the d-pad. Up wins over Down and Left wins
@@ -205,7 +204,7 @@ namespace ZalriRel
      /// Sets d-pad flags from the left stick beyond SticksAxisThreshold, so 0.6 up counts as Up.
      /// Flags are only set here, never cleared.
      /// </summary>
-     public void StrickLeftToPad()
+     public void StickLeftToPad()
      {
         if (this.StickLeft.Y > SticksAxisThreshold) this.Up = true;
         else if (this.StickLeft.Y < -SticksAxisThreshold) this.Down = true;
@@ -396,10 +395,10 @@ namespace ZalriRel
       
       // Turns each pad's left stick into d-pad flags before the OR, so any stick can steer. The
       // keyboard already sets its d-pad flags directly.
-      c1.StrickLeftToPad();
-      c2.StrickLeftToPad();
-      c3.StrickLeftToPad();
-      c4.StrickLeftToPad();
+      c1.StickLeftToPad();
+      c2.StickLeftToPad();
+      c3.StickLeftToPad();
+      c4.StickLeftToPad();
       c.LeftShoulder = c1.LeftShoulder || c2.LeftShoulder || c3.LeftShoulder || c4.LeftShoulder || cv.LeftShoulder ;
       c.RightShoulder = c1.RightShoulder || c2.RightShoulder || c3.RightShoulder || c4.RightShoulder || cv.RightShoulder ;
       c.A = c1.A || c2.A || c3.A || c4.A || cv.A ;
