@@ -40,7 +40,7 @@ namespace ZalriRel
             p_scale = sideLengths;
             // Next(255) yields 0 to 254, so each channel lies in 0 to 254/255 and never reaches
             // full 1.0.
-            color = new Vector3(ZalriRel.Engine.Rnd.Next(255)/255.0f, ZalriRel.Engine.Rnd.Next(255)/255.0f,ZalriRel.Engine.Rnd.Next(255)/255.0f);
+            color = new Vector3(Engine.Rnd.Next(255)/255.0f, Engine.Rnd.Next(255)/255.0f,Engine.Rnd.Next(255)/255.0f);
             EffectModifier = effect => {
                 effect.Parameters["DiffuseColor"].SetValue(color);
             };

@@ -57,7 +57,7 @@ namespace ZalriRel
             RandomBasename = "";
             // Stays "DEFAULT" unless a config element in the data file replaces it.
             DefaultSpriteKey = "DEFAULT";
-            DefaultEffects = 0; // SpriteEffects.None
+            DefaultEffects = SpriteEffects.None;
             Rotation = 0f;
             // Full size unless a config element in the data file says otherwise.
             Scale = 1f;
@@ -213,7 +213,7 @@ namespace ZalriRel
 
         public bool SetCurrentSprite(string animation)
         {
-            return SetCurrentSprite(animation, 0);
+            return SetCurrentSprite(animation, SpriteEffects.None);
         }
 
         public bool SetCurrentSprite(string animation, SpriteEffects effects)

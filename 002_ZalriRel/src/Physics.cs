@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 
@@ -99,7 +100,7 @@ namespace ZalriRel
         {
             // The whole elapsed time, seconds included.
             _physicsSimulator2D.Update((float)gameTime.ElapsedGameTime.TotalMilliseconds * 0.001f);
-            float timeSinceLastFrame = (float)((float)gameTime.ElapsedGameTime.Ticks / 10000000.0f);
+            float timeSinceLastFrame = (float)gameTime.ElapsedGameTime.Ticks / TimeSpan.TicksPerSecond;
             // Caps the 3D step at 1/60 s, so a slow 50 ms frame advances the 3D world only 16.7
             // ms.
             if (timeSinceLastFrame < 1f / 60f)

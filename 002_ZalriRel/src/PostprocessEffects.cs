@@ -28,7 +28,7 @@ namespace ZalriRel
         {
             // Guards against adding the same effect names twice on repeated content loads.
             if (this._contentloaded) return;
-            this.Effects.Add("Bloom", new BloomEffect((Engine.Instance), this._vp));
+            this.Effects.Add("Bloom", new BloomEffect(Engine.Instance, this._vp));
             this.Effects.Add("EdgeDetect", new EdgeDetectEffect(Engine.Instance, this._vp));
             this.Effects.Add("Wiggle", new WiggleEffect(Engine.Instance, this._vp));
             this.Effects.Add("BlackAndWhite", new SimplePostprocessFX(Engine.Instance, "Content/Effects/Postprocess/blackwhite", this._vp));

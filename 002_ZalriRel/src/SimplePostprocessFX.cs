@@ -64,10 +64,10 @@ namespace ZalriRel
             PresentationParameters pp = Engine.GraphicsDevice.PresentationParameters;
 
             Int32 width = pp.BackBufferWidth;
-            Int32 Height = pp.BackBufferHeight;
+            Int32 height = pp.BackBufferHeight;
             SurfaceFormat format = pp.BackBufferFormat;
-            resolveTarget = new Texture2D(Engine.GraphicsDevice, width, Height, false, format);
-            renderTarget = new RenderTarget2D(Engine.GraphicsDevice, width, Height, false, format, DepthFormat.None);
+            resolveTarget = new Texture2D(Engine.GraphicsDevice, width, height, false, format);
+            renderTarget = new RenderTarget2D(Engine.GraphicsDevice, width, height, false, format, DepthFormat.None);
         }
 
 		/// <summary>

@@ -121,7 +121,7 @@ namespace ZalriRel
             this._rects = rects.ToArray();
             // With no rectangle children this divides by zero length and FrameTime becomes
             // infinity or NaN, and Width, Height and Draw would index an empty array.
-            this.FrameTime = _speed/(float)_rects.Length;
+            this.FrameTime = _speed/_rects.Length;
         }
 
         /// <summary>

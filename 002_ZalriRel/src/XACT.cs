@@ -194,7 +194,6 @@ namespace ZalriRel
         {
             // The category name must already be known. An unknown name throws in the indexer
             // instead of returning false.
-            AudioCategory c = _categories[categorie];
             _categories[categorie].SetVolume(vol);
             _volumecategories[categorie] = vol;
             return true;
